@@ -23,10 +23,9 @@ public class GameLogicLocal : GameLogic
 				alias2 = "Player 2";
 				IALEVEL = ialevel;
 				
-				// Tile counts are scaled per symbol level before the bag is built, so the changes
-				// apply to the shared fichas_originales entries themselves; a second instance
-				// would scale already-scaled counts.
-				foreach (FichaOriginal fo in GameLogic.fichas_originales) {
+				// Tile counts are scaled per symbol level before the bag is built; each match
+				// scales its own copy of fichas_originales.
+				foreach (FichaOriginal fo in fichas_originales) {
 						
 						// Level 0 keeps only '+' (doubled, then times 1.2); '-', '*' and '/' end
 						// at zero and never enter the bag.
@@ -125,7 +124,7 @@ public class GameLogicLocal : GameLogic
 		
 				fichas_restantes = new List<char> ();
 		
-				foreach (FichaOriginal fo in GameLogic.fichas_originales) {
+				foreach (FichaOriginal fo in fichas_originales) {
 						for (i = 0; i < fo.num; i++) {
 								fichas_restantes.Add (fo.label);
 						}

@@ -42,7 +42,7 @@ public class FriendList : DefaultGUI {
 	private GUIContent prev, next;
 
 
-	public override void Start () {
+	public virtual void Start () {
 		Globals.Init();
 		mobileIntegration.trackPageView("FriendList");
 		
@@ -87,7 +87,7 @@ public class FriendList : DefaultGUI {
 			StartCoroutine(LoadList());
 		}
 	}
-	public override void Update () {
+	public virtual void Update () {
 		if (action=="fb") {
 			// Starts a photo coroutine on every frame while in social mode.
 			StartCoroutine(LoadPersonPhotos());
@@ -133,7 +133,7 @@ public class FriendList : DefaultGUI {
 		}
 	}
 	
-	public override void OnGUI () {
+	public virtual void OnGUI () {
 		Styles.loadSkin();
 		
 		if (action=="amigos" || action=="fb") {
@@ -300,7 +300,7 @@ public class FriendList : DefaultGUI {
 		}
 	}
 	
-	public override IEnumerator RefreshContacts() {
+	public virtual IEnumerator RefreshContacts() {
 		loading2 = true;
 		
 		// Yields once so the full-screen loading overlay shows before contacts are read, which may
@@ -429,7 +429,7 @@ public class FriendList : DefaultGUI {
 		}
 		loading = false;
 	}
-	public override IEnumerator crearPartida(string idrival) {
+	public virtual IEnumerator crearPartida(string idrival) {
 		WWW w = new WWW(WebSystem.baseURL+"crear_partida.php"+"?uid="+WebSystem.UID+"&id_rival="+idrival);
 		yield return w; 
 
@@ -445,7 +445,7 @@ public class FriendList : DefaultGUI {
 		}
 	}
 
-	public override IEnumerator addFriend(string idfriend) { 
+	public virtual IEnumerator addFriend(string idfriend) { 
 		WWW w = new WWW(WebSystem.baseURL+"add_amigo.php"+"?uid="+WebSystem.UID+"&idamigo="+idfriend);
 		yield return w; 
 

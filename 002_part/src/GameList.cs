@@ -52,7 +52,7 @@ public class GameList : DefaultGUI {
     int tipo_partida_thumb;
     int num_partida_thumb;
     
-	public override void Start () {
+	public virtual void Start () {
 		Globals.Init();
 		Globals.setLowFrameRate();
 
@@ -120,7 +120,7 @@ public class GameList : DefaultGUI {
 		
 	}
 	
-	public override void Update() {
+	public virtual void Update() {
         // Called every frame; the loading_image check at the top of loadThumbnails keeps this to
         // one photo request in flight at a time.
         StartCoroutine( loadThumbnails() );
@@ -163,7 +163,7 @@ public class GameList : DefaultGUI {
 		}
 	}
 	
-	public override void OnGUI () {
+	public virtual void OnGUI () {
 		GUI.enabled = true;
 		
 		Styles.loadSkin();
@@ -299,7 +299,7 @@ public class GameList : DefaultGUI {
 		
 	}
 
-	public override void mostrarPartida (PartidaSimple part, string label, int num, bool white) {
+	public virtual void mostrarPartida (PartidaSimple part, string label, int num, bool white) {
 		
 		num_partidas++;
 		string tiempo = null;
@@ -420,7 +420,7 @@ public class GameList : DefaultGUI {
 	/// The reply code is parsed into a local and never used, so a failed nudge gives the player no
 	/// feedback.
 	/// </summary>
-	public override IEnumerator sendChat (int id_partida, string text) {
+	public virtual IEnumerator sendChat (int id_partida, string text) {
 		
 		WWW w3 = new WWW(WebSystem.baseURL+"chat_post.php?uid=" + WebSystem.UID+"&id_partida="+id_partida+"&text="+WWW.EscapeURL(text));
 		
@@ -435,7 +435,7 @@ public class GameList : DefaultGUI {
 		
 	}
 	
-	public override IEnumerator dropPartida(int id_partida) {
+	public virtual IEnumerator dropPartida(int id_partida) {
 		
 		loading = true;
 		WWW w3 = new WWW(WebSystem.baseURL+"borrar_partida.php?uid=" + WebSystem.UID+"&id_partida="+id_partida);
@@ -454,7 +454,7 @@ public class GameList : DefaultGUI {
 		loading = false;
 	}
 	
-	public override IEnumerator responderPartida(int id_partida,int resp) {
+	public virtual IEnumerator responderPartida(int id_partida,int resp) {
 		
 		loading = true;
 		WWW w3 = new WWW(WebSystem.baseURL+"responder_partida.php?uid=" + WebSystem.UID+"&id_partida="+id_partida+"&resp="+resp);
@@ -478,7 +478,7 @@ public class GameList : DefaultGUI {
 		loading = false;
 	}
 
-	public override IEnumerator loadGames() {
+	public virtual IEnumerator loadGames() {
 		this.num_partidas = 0;
 		string message = null;
 		response = PlayerPrefs.GetInt("GameList_codigo_error",-1);
@@ -501,7 +501,7 @@ public class GameList : DefaultGUI {
 	}
 	
 	
-	public override IEnumerator loadThumbnails() {
+	public virtual IEnumerator loadThumbnails() {
         
         // Loads at most one opponent photo per run: the static loading_image flag blocks
         // overlapping runs, and tipo_partida_thumb walks the four groups 0..3 in order; at 4 the
@@ -580,7 +580,7 @@ public class GameList : DefaultGUI {
         
     }
 
-	public override void parsePartidas() {
+	public virtual void parsePartidas() {
 		int i;
 		PartidaSimple[] part_esperando = null;
 		PartidaSimple[] part_jugando_tu = null;
@@ -623,7 +623,7 @@ public class GameList : DefaultGUI {
 
 	}
 
-	public override void loadGamesData(string message) {
+	public virtual void loadGamesData(string message) {
         
 		this.topResponse = (Hashtable)JSONParse.JSONParse(message);
 		this.response = int.Parse(topResponse["codigo_error"].ToString());
@@ -642,7 +642,7 @@ public class GameList : DefaultGUI {
 		num_partida_thumb = 0;
 	}
 	
-	public override void refreshList( string sriv) {
+	public virtual void refreshList( string sriv) {
 	    StartCoroutine(loadGames());
 	}
 	

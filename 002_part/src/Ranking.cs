@@ -38,7 +38,7 @@ public class Ranking : DefaultGUI
 	public Color colgreen = new Color(0.8f, 1, 0.8f, 1);
 
 
-	public override void Start ()
+	public virtual void Start ()
 	{
 		Globals.Init ();
 		mobileIntegration.trackPageView("Ranking");
@@ -81,7 +81,7 @@ public class Ranking : DefaultGUI
 	public int current_photo;
 
 
-	public override IEnumerator LoadPersonPhotos2()
+	public virtual IEnumerator LoadPersonPhotos2()
 	{
 		
 		// Loads at most one photo per call, and only the first 20 rows, matching the 20 slots
@@ -134,7 +134,7 @@ public class Ranking : DefaultGUI
 		}
 	}
 
-	public override void Update () 
+	public virtual void Update () 
 	{
 		if (!loading && !photosloaded)
 			StartCoroutine(LoadPersonPhotos2());
@@ -192,7 +192,7 @@ public class Ranking : DefaultGUI
 	
 	
 
-	public override void OnGUI()
+	public virtual void OnGUI()
 	{
 		Styles.loadSkin();
 	    Styles.showTitle(LocaleManager.getLiteral("Ranking"), false, true, "GameList");
@@ -353,7 +353,7 @@ public class Ranking : DefaultGUI
 	}
 	
 	
-	public override IEnumerator LoadList()
+	public virtual IEnumerator LoadList()
 	{
 		loading = true;		
 		
@@ -412,7 +412,7 @@ public class Ranking : DefaultGUI
 	}
 
 	
-	public override IEnumerator crearPartida(string idrival)
+	public virtual IEnumerator crearPartida(string idrival)
 	{
 		loading2 = true;
 		WWW w3 = new WWW (WebSystem.baseURL + "crear_partida.php?uid=" + WebSystem.UID + "&id_rival=" + idrival);		
@@ -434,7 +434,7 @@ public class Ranking : DefaultGUI
 	}
 	
 	
-	public override IEnumerator addFriend(string idfriend)
+	public virtual IEnumerator addFriend(string idfriend)
 	{
 		loading2 = true;
 		WWW w3 = new WWW (WebSystem.baseURL + "add_amigo.php?uid=" + WebSystem.UID + "&idamigo=" + idfriend );		

@@ -268,7 +268,7 @@ public class GameLogicLocal : GameLogic
 						fichas_del_usuario.Add (fichas_restantes [0]);
 						fichas_restantes.RemoveAt (0);
 				}
-				lastpoints1 = 0;
+				if (estado == 1) lastpoints1 = 0; else lastpoints2 = 0;
 				ultima_accion = "swap" + estado;
 				estado = 3 - estado;
 				passcount = 0;

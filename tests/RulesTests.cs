@@ -10,27 +10,9 @@ namespace Tests
     /// <summary>The single-player match as Game joins it: GameLogicLocal, its rules and the computer.</summary>
     public class RulesTests
     {
-        /// <summary>Writes a saved match: board cells as "x,y=c", racks, bag; player 1 to move.</summary>
         static GameLogicLocal Saved(string rack1, string cells = "", string rack2 = "1234567890", string bag = "1234567890123456789", int ialevel = 5)
         {
-            string[] board = Enumerable.Repeat(" ", 225).ToArray();
-            foreach (string c in cells.Split(';', System.StringSplitOptions.RemoveEmptyEntries))
-            {
-                string[] p = c.Split('=', 2);
-                string[] xy = p[0].Split(',');
-                board[int.Parse(xy[0]) * 15 + int.Parse(xy[1])] = p[1];
-            }
-            Hashtable h = new Hashtable
-            {
-                { "estado", 1 }, { "id_usuario1", 1 }, { "id_usuario2", 2 }, { "puntos1", 0 }, { "puntos2", 0 },
-                { "alias1", "Player 1" }, { "alias2", "Player 2" }, { "lastpoints1", 0 }, { "lastpoints2", 0 },
-                { "passcount", 0 }, { "IALEVEL", ialevel }, { "refresh", 0 }, { "ultima_accion", "inicio" },
-                { "tablero_iniciado", cells == "" ? 0 : 1 }, { "tablero", string.Join(",", board) },
-                { "last_move", string.Join(",", Enumerable.Repeat(" ", 225)) },
-                { "fichas1", string.Join(",", rack1.ToCharArray()) }, { "fichas2", string.Join(",", rack2.ToCharArray()) },
-                { "fichas_restantes", string.Join(",", bag.ToCharArray()) },
-            };
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "single_player_match"), MiniJSON.JsonEncode(h));
+            Play.SaveMatch(rack1, cells, rack2, bag, ialevel);
             return new GameLogicLocal(0, ialevel);
         }
 

@@ -252,9 +252,12 @@ namespace UnityEngine
         }
 
         /// <summary>Clicks the n-th enabled button drawn with that label (its text, else its image's
-        /// name, else its style's background name). False when the screen has no such button.</summary>
+        /// name, else its style's background name). False when the screen has no such button. Half a
+        /// simulated second passes first, as a person takes to find the button; a tap at a point
+        /// (ClickAt) has no such pause, so two of them make a double click.</summary>
         public static bool Click(string label, int n = 1)
         {
+            RunFor(0.5f);
             List<Drawn> buttons = screen.Where(d => d.kind == "button" && d.enabled).ToList();
             List<Drawn> found = buttons.Where(d => d.text == label).ToList();
             if (found.Count == 0) found = buttons.Where(d => d.text.IndexOf(label, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
@@ -276,9 +279,12 @@ namespace UnityEngine
             Settle();
         }
 
-        /// <summary>A drag is three frames: down at the first point, held at the second, up there.</summary>
+        /// <summary>A drag is three frames: down at the first point, held at the second, up there. Half a
+        /// simulated second passes first, as a hand takes to reach the tile, so that two drags in a
+        /// row are not a double click.</summary>
         public static void Drag(float x1, float y1, float x2, float y2)
         {
+            RunFor(0.5f);
             Mouse(x1, y1);
             Input.down = Input.held = true;
             Frame();

@@ -42,8 +42,7 @@ namespace UnityEngine
 
         internal static readonly List<Action> windows = new List<Action>();
         internal static List<Drawn> record = new List<Drawn>();
-        internal static string clickKey;
-        internal static int clickIndex, clickSeen;
+        internal static Vector2? clickAt;
 
         internal static void BeginFrame()
         {
@@ -70,14 +69,13 @@ namespace UnityEngine
             return string.Empty;
         }
 
+        /// <summary>The button clicked in this frame is the one drawn where the host's target was.</summary>
         internal static bool DoButton(Rect local, string text, Texture image, GUIStyle style)
         {
-            string key = Key(text, image, style);
-            Add("button", local, key);
-            if (!enabled || clickKey == null || key != clickKey) return false;
-            clickSeen++;
-            if (clickSeen != clickIndex) return false;
-            clickKey = null;
+            Add("button", local, Key(text, image, style));
+            Rect r = record[record.Count - 1].rect;
+            if (!enabled || !clickAt.HasValue || Math.Abs(r.x - clickAt.Value.x) > 1 || Math.Abs(r.y - clickAt.Value.y) > 1) return false;
+            clickAt = null;
             return true;
         }
 
@@ -257,7 +255,7 @@ namespace UnityEngine
             if (w.HasValue) width = w.Value;
             else if (!parent.horizontal) width = parent.rect.width - parent.pad.left - parent.pad.right;
             else if (lastFrame.TryGetValue(parent.id, out prev) && prev[1] > 0) width = Math.Max(0, (parent.rect.width - parent.pad.left - parent.pad.right - prev[0]) / prev[1]);
-            else width = 0;
+            else width = Math.Max(0, parent.rect.width - parent.pad.left - parent.pad.right - parent.cx);
             float? mw = Opt(opts, "MinWidth");
             if (mw.HasValue && width < mw.Value) width = mw.Value;
             Group g = new Group

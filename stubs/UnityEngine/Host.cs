@@ -203,7 +203,7 @@ namespace UnityEngine
             screenScene = sceneName;
             Input.down = Input.up = false;
             Input.keyUp = KeyCode.None;
-            GUI.clickKey = null;
+            GUI.clickAt = null;
             if (pendingScene != null) LoadPending();
         }
 
@@ -240,14 +240,14 @@ namespace UnityEngine
 
         static void Mouse(float x, float y) { Input.mousePosition = new Vector3(x, Screen.height - y, 0); }
 
-        static void Press(float x, float y, string key, int index)
+        static void Press(float x, float y, Drawn target)
         {
             Mouse(x, y);
             Input.down = Input.held = true;
             Frame();
             Input.held = false;
             Input.up = true;
-            if (key != null) { GUI.clickKey = key; GUI.clickIndex = index; GUI.clickSeen = 0; }
+            if (target != null) GUI.clickAt = new Vector2(target.rect.x, target.rect.y);
             Frame();
         }
 
@@ -263,8 +263,7 @@ namespace UnityEngine
             if (found.Count == 0) found = buttons.Where(d => d.text.IndexOf(label, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
             if (found.Count < n) return false;
             Drawn b = found[n - 1];
-            int index = buttons.Where(d => d.text == b.text).ToList().IndexOf(b) + 1;
-            Press(b.rect.x + b.rect.width / 2, b.rect.y + b.rect.height / 2, b.text, index);
+            Press(b.rect.x + b.rect.width / 2, b.rect.y + b.rect.height / 2, b);
             Settle();
             return true;
         }
@@ -274,8 +273,7 @@ namespace UnityEngine
         {
             List<Drawn> buttons = screen.Where(d => d.kind == "button" && d.enabled).ToList();
             Drawn b = buttons.LastOrDefault(d => d.rect.Contains(new Vector2(x, y)));
-            if (b == null) Press(x, y, null, 0);
-            else Press(x, y, b.text, buttons.Where(d => d.text == b.text).ToList().IndexOf(b) + 1);
+            Press(x, y, b);
             Settle();
         }
 

@@ -246,7 +246,7 @@ namespace GameServer
 
         static Dictionary<string, object> Lists(World world, User me)
         {
-            List<Match> mine = world.matches.Where(m => m.estado >= 0 && (m.user1 == me.id || m.user2 == me.id)).OrderByDescending(m => m.time).ToList();
+            List<Match> mine = world.matches.Where(m => m.estado >= 0 && (m.user1 == me.id || m.user2 == me.id)).OrderByDescending(m => m.time).ThenByDescending(m => m.id).ToList();
             Dictionary<string, object> r = Code(0);
             r["esperando"] = mine.Where(m => m.estado == 0).Select(m => Row(world, m)).ToList();
             r["jugando_tu"] = mine.Where(m => (m.estado == 1 && m.user1 == me.id) || (m.estado == 2 && m.user2 == me.id)).Select(m => Row(world, m)).ToList();

@@ -40,6 +40,14 @@ namespace Tests
             WebSystem.baseURL = ServerProxy.Url + "/";
         }
 
+        /// <summary>A new start of the program on that user's own data folder (one phone per user), signed in.</summary>
+        public static void As(User u)
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", ServerProxy.Url.Replace(':', '_').Replace('/', '_'), u.alias));
+            Restart();
+            SignIn(u);
+        }
+
         /// <summary>A new start of the program on the same data folder and server.</summary>
         public static void Restart()
         {

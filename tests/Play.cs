@@ -64,7 +64,7 @@ namespace Tests
 
         public static void Click(string label, int n = 1)
         {
-            Assert.True(Host.Click(label, n), "no button " + label + " on\n" + Host.ScreenText());
+            Assert.True(Host.Click(label, n), "no button " + label + " on\n" + Host.ScreenText() + string.Join("\n", Host.errors));
         }
 
         public static bool Shows(string text) { return Host.Shows(text); }

@@ -743,7 +743,7 @@ public partial class Game : MonoBehaviour
 
             int id_escribe = 0;
             int i;
-            Hashtable[] chats = (Hashtable[])(chatResponse["chats"]);
+            Hashtable[] chats = (Hashtable[])Boo.Lang.Runtime.RuntimeServices.Coerce(chatResponse["chats"], typeof(Hashtable[]));
             for (i = 0; i < chats.Length; i++)
             {
                 int iid_usuario = int.Parse((chats[i]["valores"] as Hashtable)["id_usuario"].ToString());

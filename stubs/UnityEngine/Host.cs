@@ -249,6 +249,8 @@ namespace UnityEngine
             Input.up = true;
             if (target != null) GUI.clickAt = new Vector2(target.rect.x, target.rect.y);
             Frame();
+            // The frame of the click is cut short by what the click does; the next one shows its result.
+            if (target != null) Frame();
         }
 
         /// <summary>Clicks the n-th enabled button drawn with that label (its text, else its image's

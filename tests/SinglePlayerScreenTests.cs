@@ -128,7 +128,8 @@ namespace Tests
             r = Rack('5').getRect();
             Host.ClickAt(r.x + 5, r.y + 5);
             Play.Click("Swap");
-            Assert.True(Host.RunUntil(() => Screen.logica.estado == 1 && Screen.mi_turno, 30));
+            Assert.True(Host.RunUntil(() => Screen.logica.estado == 2, 10));
+            Assert.True(Host.RunUntil(() => Screen.logica.estado == 1 && Screen.mi_turno && !Screen.swapping, 30));
             Assert.Equal(10, Screen.fichas_disponibles.Count(f => f != null));
 
             // A double tap on the board zooms in and out.

@@ -17,14 +17,17 @@ namespace UnityEngine
     {
         public Texture2D(int w, int h) { width = w; height = h; }
 
-        /// <summary>Reads the image size from PNG or JPEG bytes; pixels are not kept.</summary>
+        /// <summary>Reads the image size from PNG or JPEG bytes; pixels are not kept. A texture with no name
+        /// is named after its size, so that the screen shows that an image is there.</summary>
         public bool LoadImage(byte[] data)
         {
+            if (name == string.Empty) name = "image";
             if (data == null || data.Length < 24) return false;
             if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
             {
                 width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
                 height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+                if (name == "image") name = "image " + width + "x" + height;
                 return true;
             }
             if (data[0] == 0xFF && data[1] == 0xD8)
@@ -37,6 +40,7 @@ namespace UnityEngine
                     {
                         height = (data[i + 5] << 8) | data[i + 6];
                         width = (data[i + 7] << 8) | data[i + 8];
+                        if (name == "image") name = "image " + width + "x" + height;
                         return true;
                     }
                     i += 2 + len;

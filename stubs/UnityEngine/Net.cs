@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 
         readonly Task task;
+        readonly string url;
         public byte[] bytes = new byte[0];
         public string error;
 
@@ -24,6 +25,7 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
+            this.url = url;
             task = Task.Run(async () =>
             {
                 try
@@ -46,7 +48,7 @@ namespace UnityEngine
 
         public Texture2D texture
         {
-            get { Texture2D t = new Texture2D(8, 8) { name = "downloaded" }; t.LoadImage(bytes); return t; }
+            get { Texture2D t = new Texture2D(8, 8) { name = url }; t.LoadImage(bytes); return t; }
         }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? string.Empty); }

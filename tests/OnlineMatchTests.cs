@@ -73,14 +73,14 @@ namespace Tests
             Lay("=3", 9, 8, false);
             Play.Click("Play");
             Assert.True(Online.Wait(() => m.estado == 1 && m.points2 > 0));
-            Screen.refreshChat("Ann");
+            Host.Send("refreshChat", "Ann");
             Assert.True(Online.Wait(() => Play.Shows("good luck")));
 
             // Ann is told of Bob's move by the phone, and both pass to the end; Rematch invites again.
             Online.As(ann);
             Enter(ann);
             Host.Send("refreshGame", "Bob");
-            Assert.True(Online.Wait(() => Screen.tablero[9, 9] != null && Screen.mi_turno));
+            Assert.True(Online.Wait(() => Screen.tablero[9, 9] != null && Play.Shows("It's your turn.")));
             Play.Click("Pass");
             Assert.True(Online.Wait(() => m.estado == 2));
             lock (Online.world.sync) Online.world.Pass(m, bob);

@@ -110,8 +110,13 @@ namespace Tests
             Assert.True(Online.Wait(() => Play.Shows("Your equation is incorrect.")));
             Assert.Equal("1+2=345678", new string(m.rack1.ToArray()));
             Play.Click("Clear");
-            Play.Click("Pass");
+            Play.Click("Swap");
+            Rect r = Screen.fichas_disponibles.First(f => f.tipo == '5').getRect();
+            Host.ClickAt(r.x + 5, r.y + 5);
+            Play.Click("Swap");
             Assert.True(Online.Wait(() => m.estado == 2 && Play.Shows("Resign")));
+            Assert.Equal("swap1", m.lastAction);
+            Assert.Equal(10, m.rack1.Count);
             Play.Click("Resign");
             Play.Click("Resign", 2);
             Assert.True(Online.Wait(() => Host.Scene == "GameList" && Play.Shows("Finished games")));

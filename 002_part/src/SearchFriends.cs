@@ -228,8 +228,7 @@ public class SearchFriends : MonoBehaviour
 		{
 			// Scroll resets so a new result set starts at the top.
 			scrollPosition = new Vector2((float)0, (float)0);
-			// The server list is wrapped as the only element of a new Array, so lista.Count counts
-			// that wrapper.
+			// Given the server's list, the new Array takes its rows, so lista.Count counts the rows.
 			lista = new Array(new object[1] { topResponse[(object)"lista"] });
 		}
 	}

@@ -218,11 +218,16 @@ namespace UnityEngine
         /// <summary>Runs frames over that many simulated seconds, as fast as it can.</summary>
         public static void RunFor(float seconds) { Frames((int)Math.Ceiling(seconds * 30)); }
 
-        /// <summary>Runs frames over that many real seconds, for the worker threads the game starts.</summary>
+        /// <summary>Runs frames over that many real seconds, 30 a second, for the worker threads the game starts.</summary>
         public static void RunRealtime(float seconds)
         {
             Stopwatch w = Stopwatch.StartNew();
-            while (w.Elapsed.TotalSeconds < seconds && !quit) { Frame(); Thread.Sleep(10); }
+            for (int n = 1; n <= seconds * 30 && !quit; n++)
+            {
+                Frame();
+                int ahead = (int)(n * 1000 / 30 - w.ElapsedMilliseconds);
+                if (ahead > 0) Thread.Sleep(ahead);
+            }
         }
 
         /// <summary>Runs frames until the condition holds or the real timeout passes.</summary>

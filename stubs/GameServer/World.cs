@@ -92,18 +92,23 @@ namespace GameServer
         {
             foreach (string part in BagCounts.Split(','))
                 for (int i = 0; i < int.Parse(part.Substring(2)); i++) m.bag.Add(part[0]);
-            for (int i = m.bag.Count - 1; i > 0; i--)
-            {
-                int j = rnd.Next(i + 1);
-                char t = m.bag[i];
-                m.bag[i] = m.bag[j];
-                m.bag[j] = t;
-            }
+            Shuffle(m.bag);
             for (int i = 0; i < 9; i++) { m.rack1.Add(Draw(m)); m.rack2.Add(Draw(m)); }
             m.rack1.Add('=');
             m.rack2.Add('=');
             m.estado = 1;
             m.time = DateTime.UtcNow;
+        }
+
+        void Shuffle(List<char> bag)
+        {
+            for (int i = bag.Count - 1; i > 0; i--)
+            {
+                int j = rnd.Next(i + 1);
+                char t = bag[i];
+                bag[i] = bag[j];
+                bag[j] = t;
+            }
         }
 
         static char Draw(Match m)
@@ -179,13 +184,7 @@ namespace GameServer
             List<char> rack = m.Rack(u.id);
             int back = 0;
             foreach (char c in wanted) if (rack.Remove(c)) { m.bag.Add(c); back++; }
-            for (int i = m.bag.Count - 1; i > 0; i--)
-            {
-                int j = rnd.Next(i + 1);
-                char t = m.bag[i];
-                m.bag[i] = m.bag[j];
-                m.bag[j] = t;
-            }
+            Shuffle(m.bag);
             for (int i = 0; i < back; i++) rack.Add(Draw(m));
             if (m.estado == 1) m.last1 = 0; else m.last2 = 0;
             m.passcount = 0;

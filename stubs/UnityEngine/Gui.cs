@@ -153,6 +153,15 @@ namespace UnityEngine
             return v;
         }
 
+        /// <summary>The width each expanding child of a horizontal group gets: the room the fixed children
+        /// left in the last frame, shared out; null before the group has been measured.</summary>
+        static float? Share(Group g)
+        {
+            float[] prev;
+            if (!lastFrame.TryGetValue(g.id, out prev) || prev[1] <= 0) return null;
+            return Math.Max(0, (g.rect.width - g.pad.left - g.pad.right - prev[0]) / prev[1]);
+        }
+
         /// <summary>Places an element of the given natural size in the current group.</summary>
         static Rect Place(float naturalW, float naturalH, GUILayoutOption[] opts, bool expandDefault)
         {
@@ -164,11 +173,7 @@ namespace UnityEngine
             float width;
             if (w.HasValue) width = w.Value;
             else if (!g.horizontal) width = expand ? innerW : Math.Min(naturalW, innerW);
-            else if (expand)
-            {
-                float[] prev;
-                width = lastFrame.TryGetValue(g.id, out prev) && prev[1] > 0 ? Math.Max(0, (innerW - prev[0]) / prev[1]) : naturalW;
-            }
+            else if (expand) width = Share(g) ?? naturalW;
             else width = naturalW;
             float? mw = Opt(opts, "MinWidth");
             if (mw.HasValue && width < mw.Value) width = mw.Value;
@@ -251,11 +256,9 @@ namespace UnityEngine
             Group parent = groups.Peek();
             float? w = Opt(opts, "Width");
             float width;
-            float[] prev;
             if (w.HasValue) width = w.Value;
             else if (!parent.horizontal) width = parent.rect.width - parent.pad.left - parent.pad.right;
-            else if (lastFrame.TryGetValue(parent.id, out prev) && prev[1] > 0) width = Math.Max(0, (parent.rect.width - parent.pad.left - parent.pad.right - prev[0]) / prev[1]);
-            else width = Math.Max(0, parent.rect.width - parent.pad.left - parent.pad.right - parent.cx);
+            else width = Share(parent) ?? Math.Max(0, parent.rect.width - parent.pad.left - parent.pad.right - parent.cx);
             float? mw = Opt(opts, "MinWidth");
             if (mw.HasValue && width < mw.Value) width = mw.Value;
             Group g = new Group

@@ -16,6 +16,7 @@ namespace Tests
             PlayerPrefs.Save();
             Host.Start("StartGame");
             Host.ClickAt(200, 270);
+            if (level == 0) Play.Click("Continue"); // the intro story comes first
             Play.Click("Continue");
             Assert.Equal("Game", Host.Scene);
         }
@@ -179,13 +180,15 @@ namespace Tests
             GameLogicTutorial t = (GameLogicTutorial)Screen.logica;
             Assert.Equal(4, Screen.fichas_hint.Length);
             Assert.True(Play.Shows("Drag the tiles"));
-            // A rack tile glides to the first hint.
+            // A rack tile glides to the first hint, also when Pass comes before it lands.
+            Play.Click("Pass");
             Host.RunFor(7);
             Assert.Equal(t.hint_tipos[0], Screen.tablero[t.hint_xs[0], t.hint_ys[0]].tipo);
             for (int i = 1; i < 4; i++) DragTo(t.hint_tipos[i], t.hint_xs[i], t.hint_ys[i]);
             Assert.True(Play.Shows("Now hit Play"));
             Play.Click("Play");
-            Assert.True(Host.RunUntil(() => Play.Shows("Continue"), 10));
+            Assert.True(Host.RunUntil(() => Play.Shows("Finished game. Winner: You"), 10));
+            Assert.True(Play.Shows("Continue"));
             Assert.Equal(1, PlayerPrefs.GetInt("currentLevel", 0));
 
             Play.Fresh();

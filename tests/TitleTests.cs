@@ -15,13 +15,15 @@ namespace Tests
         }
 
         [Fact]
-        public void TitleOpensAndPlayLoadsTheLevelMap()
+        public void TitleOpensAndPlayShowsTheIntroStoryThenTheLevelMap()
         {
             Play.Fresh();
             Host.Start("StartGame");
             Play.NoErrors();
             Assert.Contains(Host.screen, d => d.kind == "texture" && d.text.StartsWith("Textures/fitxa_512_"));
             Host.ClickAt(200, 270);
+            Assert.True(Play.Shows("The numbers of the island"));
+            Play.Click("Continue");
             Assert.Equal("SingleGameIsland", Host.Scene);
             Assert.True(Play.Shows("Continue"));
             Play.NoErrors();
@@ -148,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void HowToPlayIntroAndGraduatedScreens()
+        public void HowToPlayAndMovedScreens()
         {
             Play.Fresh();
             Host.Start("Tutorial");
@@ -163,11 +165,6 @@ namespace Tests
             Assert.True(Play.Shows("Are you ready?"));
             Play.Click("Next");
             Assert.Equal("Game", Host.Scene);
-
-            Host.Start("SingleGameIntro");
-            Assert.True(Play.Shows("The numbers of the island"));
-            Play.Click("Continue");
-            Assert.Equal("SingleGameIsland", Host.Scene);
 
             Host.Start("Moved");
             Assert.True(Play.Shows("Download the new game"), Host.ScreenText());

@@ -44,6 +44,10 @@ public partial class Game
                 hints[i].es_user = false;
             }
             fichas_hint = hints;
+            // A pass reloads the unchanged rack; until the hint animation has placed its tile,
+            // that tile keeps its slot so that the animation still places it.
+            int slot = ficha_tutorial == null || ficha_tutorial.status == StatusType.colocada ? -1 : System.Array.IndexOf(fichas_disponibles, ficha_tutorial);
+            if (slot >= 0) atril[slot] = ficha_tutorial;
             if (tutorial_first_turn)
             {
                 help_text = LocaleManager.getLiteral(tutorial.help_text);

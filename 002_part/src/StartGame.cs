@@ -227,7 +227,7 @@ public class StartGame : MonoBehaviour {
 			
 			SingleGameIsland.currentLevel = PlayerPrefs.GetInt("currentLevel",0);
 			if(SingleGameIsland.currentLevel == 0)
-				Application.LoadLevel("SingleGameIsland");
+				Application.LoadLevel("SingleGameIntro");
 			else
 				Application.LoadLevel("SingleGameIsland");
 		}

@@ -152,6 +152,20 @@ namespace Tests
             r = g.fakePost("2+2=5".ToList(), Enumerable.Range(5, 5).ToList(), Enumerable.Repeat(7, 5).ToList(), 1, 10);
             Assert.False(g.checkCorrectForumaResult(r));
             Assert.Equal(-1, g.lastpoints);
+            // 4=4 with a lone 5 two cells further on is not one run.
+            g.fakePost("4=45".ToList(), new List<int> { 5, 6, 7, 9 }, Enumerable.Repeat(7, 4).ToList(), 1, 10);
+            Assert.Equal(-1, g.lastpoints);
+        }
+
+        [Fact]
+        public void TheComputerRatesEachSlotByItsEmptyBonusSquares()
+        {
+            // 12=12 in row 7 from column 3, which is a double square; the row keeps its empty T, d and T.
+            char[] board = new string(' ', 225).ToCharArray();
+            for (int i = 0; i < 5; i++) board[7 * 15 + 3 + i] = "12=12"[i];
+            CTablero t = new CTablero((new string(board) + "\0").ToCharArray());
+            CEspacioLibre row = t.espacios.lista_espacios.Take(t.espacios.pos).First(e => e.orientacion == 0 && e.start.x == 7 && e.start.y == 0);
+            Assert.Equal(1 + 9 + 1 + 9, row.valoracion);
         }
 
         [Fact]

@@ -33,8 +33,8 @@ public class CIa
     /// </summary>
     public CIa( char []  cadena, char[] fic, bool es_primera)
     {
-         param_tab=cadena.ToString();
- param_fic=fic.ToString();
+         param_tab=new string(cadena);
+ param_fic=new string(fic);
        int i=0;
      tablero=new CTablero(cadena);
      // The +1 keeps the division defined when the board has no slots.
@@ -81,7 +81,7 @@ public class CIa
         if(sols_encontradas > SOLMAX)       return -2;
         if(ops_totales > OPSTOTALES_MAX)    return -2;
         ops++; ops_totales++;
-        if(ops > OPSMAX)                    return -2;
+        if(ops > OPSM)                      return -2;
 
          // An empty tile list at an open cell means this branch cannot continue.
          if(fichas[0] == 0) return 0;
@@ -149,7 +149,8 @@ public class CIa
         }
         ecuacion[num]=fichas[t];
 
-        for(i=num+1;ecuacion_buena[i] != 0 && ecuacion_buena[num] != CEspacioLibre.EMPTY_SPACE; i++) {
+        // The board tiles right after cell num join the equation, up to the next open cell.
+        for(i=num+1;ecuacion_buena[i] != 0 && ecuacion_buena[i] != CEspacioLibre.EMPTY_SPACE; i++) {
             ecuacion[i] = ecuacion_buena[i];
         }
         ecuacion[i] = '\0';

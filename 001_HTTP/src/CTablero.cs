@@ -66,7 +66,7 @@ tablero[i]=new char[15];
     inicial.EspacioLibre_rellenar2(7, 7, 7, 14, 1, 10);
     inicial.ristra=new char[8];
         // Seven empty cells with a '\0' at index 7.
-        for(i=0; i<8; i++) inicial.ristra[i] = ' ';
+        for(i=0; i<7; i++) inicial.ristra[i] = ' ';
     inicial.ristra_pos=7;
     espacios.add_espacios(inicial);
     }
@@ -298,9 +298,8 @@ tablero[i]=new char[15];
         for(i=0; i < ncar; i++) {
         char valor;
         char caseta;
-        // The board is read as tablero[start.y][start.x], while casillas_extra uses start.y +
-        // start.x*15, so the two use x and y in opposite roles.
-        valor=tablero[start.y][start.x];
+        // start.x is the row and start.y the column, for the board and casillas_extra alike.
+        valor=tablero[start.x][start.y];
         if(valor ==' ')
         {
             caseta=casillas_extra[start.y + start.x*TAMANO_TABLERO];

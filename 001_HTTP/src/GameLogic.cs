@@ -219,7 +219,7 @@ public abstract class GameLogic
         bool es_horiz = false;
 
         // The first two tiles fix the direction, and every other tile must keep that same row or
-        // column; gaps between them are not checked here.
+        // column; gaps between them are checked once the tiles are on ah.
         if (fs.Count > 1)
         {
             x = xs[1];
@@ -289,6 +289,12 @@ public abstract class GameLogic
         if (mm == null)
         {
             return null;
+        }
+        // Every tile must lie in the same run as the first, so a gap between them is refused.
+        for (i = 1; i < fs.Count; i++)
+        {
+            int[] mi = buscarIgualAnterior(xs[i], ys[i], es_horiz);
+            if (mi[0] != mm[0] || mi[1] != mm[1]) return null;
         }
 
         x = mm[0];
@@ -708,12 +714,11 @@ public abstract class GameLogic
         // addition.
         cadena = cadena.Replace("--", "+");
         cadena = cadena.Replace("++", "+");
-        // The slashes are part of the .NET pattern text and must appear in the string literally,
-        // so plain input is normally left as is.
-        string patron = "/([^0-9])0+([0-9]+)/";
+        // Leading zeros are dropped from every number, so "007" reads as "7".
+        string patron = "([^0-9])0+([0-9]+)";
         Regex r = new Regex(patron);
         cadena = r.Replace(cadena, "$1$2");
-        patron = "/^0+([0-9]+)/";
+        patron = "^0+([0-9]+)";
         r = new Regex(patron);
         cadena = r.Replace(cadena, "$1");
         return cadena;

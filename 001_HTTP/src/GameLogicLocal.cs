@@ -599,9 +599,8 @@ public class GameLogicLocal : GameLogic
 		private void runIA()
 		{	
 				        // The opponent's turn lasts at least three seconds: OADate counts in days,
-				        // so the gap is treated here as if in seconds before sleeping out the
-				        // rest.
-				        double t1 = DateTime.Now.ToOADate();
+				        // so both times are turned into seconds before sleeping out the rest.
+				        double t1 = DateTime.Now.ToOADate() * 86400;
 
 				        string board = string.Empty;
 				        string afichas = string.Empty;
@@ -621,7 +620,7 @@ public class GameLogicLocal : GameLogic
 				        {
 				        }
 
-					double t2 = DateTime.Now.ToOADate();
+					double t2 = DateTime.Now.ToOADate() * 86400;
 
 					if ((t2 - t1) < 3) {
 							Thread.Sleep((int)((3 - (t2 - t1)) * 1000));
@@ -696,7 +695,7 @@ public class GameLogicLocal : GameLogic
 				        // tenths of the count from the weakest valid move. Example: max_pos 40
 				        // with IALEVEL 10 gives 40 - 40 - 1, clamped to 0, the best move; IALEVEL
 				        // 0 gives 39, the weakest.
-				        index = (int)(IALEVEL * (float) Mathf.Floor (max_pos / 10));
+				        index = (int)(IALEVEL * (float) max_pos / 10);
 				        index = max_pos - index - 1;
 				        if(index < 0)
 				                index = 0;

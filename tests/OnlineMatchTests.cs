@@ -144,6 +144,19 @@ namespace Tests
                 System.Environment.SetEnvironmentVariable("GAME_PENDING_MATCH", null);
             }
 
+            // A server that has taken the request and not answered yet: the screen waits for it.
+            System.Net.Sockets.TcpListener slow = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            slow.Start();
+            WebSystem.baseURL = "http://" + slow.LocalEndpoint + "/";
+            Host.Start("Game");
+            using (System.Net.Sockets.TcpClient taken = slow.AcceptTcpClient())
+            {
+                Host.Frame();
+                Assert.True(Play.Shows("Loading..."), Host.ScreenText());
+            }
+            slow.Stop();
+
+            WebSystem.baseURL = ServerProxy.Url + "/";
             Host.Start("test");
             Assert.Contains("partida 9327: codigo_error 1", Host.log);
             Assert.Contains(Host.log, l => l.Contains("\"codigo_error\":1"));

@@ -91,6 +91,53 @@ namespace Tests
         }
 
         [Fact]
+        public void EveryWaitEndsWhenTheServerCannotBeReached()
+        {
+            Online.Fresh();
+            User ann = Online.User("Ann");
+            Online.User("Bob");
+            Online.OpenList(ann);
+            Host.Start("SearchFriends");
+            Online.Type(0, "bo");
+            Play.Click("Search");
+            Assert.True(Online.Wait(() => Play.Shows("Bob")));
+
+            // The server goes away: a port nothing listens on.
+            System.Net.Sockets.TcpListener gone = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            gone.Start();
+            WebSystem.baseURL = "http://" + gone.LocalEndpoint + "/";
+            gone.Stop();
+            SearchFriends search = Host.Component<SearchFriends>();
+            foreach (string button in new[] { "Add friend", "Challenge" })
+            {
+                Play.Click(button);
+                Assert.True(Online.Wait(() => !search.loading2), button);
+            }
+            Host.Start("GameList");
+            Assert.True(Online.Wait(() => !Host.Component<GameList>().loading));
+            Host.Frame();
+            Assert.True(Host.Scene == "GameList" && Play.Shows("Ann's games"));
+            Host.Start("FriendList");
+            Assert.True(Online.Wait(() => !Host.Component<FriendList>().loading));
+            Host.Start("FindContacts");
+            Assert.True(Online.Wait(() => !Host.Component<FindContacts>().loading));
+            // The ranking takes its error path, back to login.
+            Host.Start("Ranking");
+            Assert.True(Online.Wait(() => Host.Scene != "Ranking"));
+            Host.Start("LoginUser");
+            Online.Type(0, "ann");
+            Online.Type(1, "secret");
+            Play.Click("Enter");
+            Assert.True(Online.Wait(() => !Host.Component<LoginUser>().loading));
+            Host.Start("CreateUser");
+            Online.Type(0, "carl");
+            Online.Type(1, "carl@example.org");
+            Play.Click("Register");
+            Assert.True(Online.Wait(() => !Host.Component<CreateUser>().loading));
+            Play.NoErrors();
+        }
+
+        [Fact]
         public void RankingPagesTabsAndRowButtons()
         {
             Online.Fresh();

@@ -90,7 +90,7 @@ namespace Tests
             Play.Click("Invite");
             Assert.Equal("FriendList", Host.Scene);
             FriendList list = Host.Component<FriendList>();
-            Assert.True(Online.Wait(() => !list.loading && list.fbregisters != null && Play.Shows("Page 1")));
+            Assert.True(Online.Wait(() => !list.loading && list.fbregisters.Count > 0 && Play.Shows("Page 1")));
             Assert.True(Play.Shows("Friend 20") && !Play.Shows("Friend 21"));
             Assert.Single(Host.screen, d => d.kind == "button" && d.text == "Play");
             Assert.Equal(19, Host.screen.Count(d => d.kind == "button" && d.text == "Invite"));
@@ -112,6 +112,37 @@ namespace Tests
 
             Play.Click("Ranking");
             Assert.True(Online.Wait(() => Play.Shows("http://graph.facebook.com/9001/picture?width=180&height=180")), Host.ScreenText());
+
+            // With the session refused, the friends still show, none of them as registered.
+            WebSystem.UID = "lost";
+            FriendList.action = "fb";
+            Host.Start("FriendList");
+            Assert.True(Online.Wait(() => !Host.Component<FriendList>().loading && Play.Shows("Friend 2")), Host.ScreenText() + string.Join("\n", Host.errors));
+            Assert.DoesNotContain(Host.screen, d => d.kind == "button" && d.text == "Play");
+            Play.NoErrors();
+        }
+
+        [Fact]
+        public void TheSocialLoginEndsItsWaitOnARefusalAndWithNoServer()
+        {
+            Online.Fresh();
+            Account(0);
+            // The account's name is taken by another user, so creating it is refused.
+            Online.User("Zoe Social");
+            Host.Start("StartLogin");
+            StartLogin login = Host.Component<StartLogin>();
+            Play.Click("fb_text");
+            Assert.True(Online.Wait(() => login.response == 302 && !login.loading2));
+
+            Online.Restart();
+            System.Net.Sockets.TcpListener gone = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            gone.Start();
+            WebSystem.baseURL = "http://" + gone.LocalEndpoint + "/";
+            gone.Stop();
+            Host.Start("StartLogin");
+            login = Host.Component<StartLogin>();
+            Play.Click("fb_text");
+            Assert.True(Online.Wait(() => login.loading && !login.loading2));
             Play.NoErrors();
         }
 

@@ -75,9 +75,8 @@ public class CreateUser : MonoBehaviour {
    		email = GUIExtras.InputText(email, false, 62, 3);
    		GUILayout.Space(Styles.wpy*20);
    
-   		// Nothing blocks repeat presses while a request is pending, so each click starts another
-   		// request.
-   		if (GUILayout.Button(logi, Styles.getGUIStyleButton(ImagePosition.ImageAbove, 0), new GUILayoutOption[0])) {
+   		// A press while a request is pending is ignored.
+   		if (GUILayout.Button(logi, Styles.getGUIStyleButton(ImagePosition.ImageAbove, 0), new GUILayoutOption[0]) && !loading) {
      			StartCoroutine(loadCreate(user, email));
    		}
    
@@ -144,7 +143,8 @@ public class CreateUser : MonoBehaviour {
   yield return www;
   String valueString = System.Text.Encoding.UTF8.GetString(www.bytes);
   Hashtable topResponse = (Hashtable) JSONParse.JSONParse((object) valueString);
-  // Missing or non-numeric codigo_error throws here, leaving loading true.
+  // A failed request or a reply that is not JSON ends the wait.
+  if (topResponse == null) { loading = false; yield break; }
   response = int.Parse(topResponse["codigo_error"].ToString());
   if (response == 0) {
    WebSystem.UID = (string) topResponse["uid"].ToString();

@@ -140,8 +140,8 @@ public partial class Ficha {
 			GUI.color = col_last;
 			var diff = System.DateTime.Now.Subtract(start_time);
 			if (diff.TotalSeconds<1) {
-				rect2.x+=Random.Range(-1,1);
-				rect2.y+=Random.Range(-1,1);
+				rect2.x+=Random.Range(-1,2);
+				rect2.y+=Random.Range(-1,2);
 			}
 		} else if (status == StatusType.tutorial) {
 			// appear_phase runs toward 1: alpha equals the phase and the piece drops in from up to

@@ -137,6 +137,8 @@ public class FindContacts : MonoBehaviour {
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
 
 		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse == null) { loading = false; yield break; }
 		// Any non-zero error code, including a lost session, sends the player back to the login
 		// scene.
 		int response = int.Parse(topResponse["codigo_error"].ToString());

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 public class FriendList : DefaultGUI {
 	public bool loading = true, loading2=false;
 	public UnityScript.Lang.Array lista;
-	public Hashtable fbregisters;
+	public Hashtable fbregisters = new Hashtable();
 	public int response = -1;
 
 	public GUIContent friends, search, invite;
@@ -46,7 +46,8 @@ public class FriendList : DefaultGUI {
 		Globals.Init();
 		mobileIntegration.trackPageView("FriendList");
 		
-		fbinvited = new int[0];
+		// The platform friends stay loaded between visits, so the flags are sized to them here.
+		fbinvited = new int[fbfriendsloaded ? fbfriends.Length/3 : 0];
 
 		friends = new GUIContent("Refresh", ((Texture)Resources.Load("Textures/ic_reload")));
 		search = new GUIContent("Search", ((Texture)Resources.Load("Textures/ic_search")));
@@ -350,6 +351,8 @@ public class FriendList : DefaultGUI {
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
 
 		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse == null) { loading2 = false; yield break; }
 		int response = int.Parse(topResponse["codigo_error"].ToString());
 		
 		if (response == 0) {
@@ -387,6 +390,8 @@ public class FriendList : DefaultGUI {
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
 
 		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse == null) { loading = false; yield break; }
 		int response = int.Parse(topResponse["codigo_error"].ToString());
 		
 		if (response == 0) {
@@ -405,8 +410,8 @@ public class FriendList : DefaultGUI {
 				}
 			}
 		}
-		// Runs even on a server error, leaving fbregisters unset; the list then reads from it when
-		// drawn.
+		// Runs even on a server error; fbregisters then stays empty and every friend is drawn as
+		// unregistered.
 		loading = false;
 	}
 
@@ -419,6 +424,8 @@ public class FriendList : DefaultGUI {
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
 
 		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse == null) { loading = false; yield break; }
 		int response = int.Parse(topResponse["codigo_error"].ToString());
 		
 		if (response == 0) {

@@ -299,8 +299,9 @@ public partial class Game : MonoBehaviour
         formulaResult = null;
 
         // LoadTablero has to run before the tutorial search below, because that search reads
-        // fichas_hint[0] and the rack that LoadTablero fills.
-        LoadTablero();
+        // fichas_hint[0] and the rack that LoadTablero fills. An online board is built in Update
+        // once the worker thread has loaded it.
+        if (is_single_player) LoadTablero();
 
         if (is_single_player && SingleGameIsland.currentLevel == 0)
         {
@@ -860,7 +861,7 @@ public partial class Game : MonoBehaviour
         if (Styles.show_chat) chatWindowRect = GUI.Window(0, chatWindowRect, ChatWindow, string.Empty, Styles.getGUIStyleChat());
         else chatloaded = false;
 
-        if (Styles.show_resign) resignWindowRect = GUI.Window(0, resignWindowRect, ResignWindow, string.Empty, Styles.getGUIStyleResign());
+        if (Styles.show_resign) resignWindowRect = GUI.Window(1, resignWindowRect, ResignWindow, string.Empty, Styles.getGUIStyleResign());
 
         if (!(ratio < 1.5f) && !InterstitialScene.is_interstitial)
         {
@@ -1621,7 +1622,8 @@ public partial class Game : MonoBehaviour
                     show_interstitial_ad = true;
                     InterstitialScene.goToInterstital(String.Empty);
                 }
-                LoadTablero();
+                // This runs on a worker thread, so Update rebuilds the board on the main thread.
+                logica.refresh = true;
             }
             else
             {
@@ -1666,7 +1668,7 @@ public partial class Game : MonoBehaviour
                 show_interstitial_ad = true;
                 InterstitialScene.goToInterstital(String.Empty);
             }
-            LoadTablero();
+            logica.refresh = true;
         }
         else
         {
@@ -1722,6 +1724,8 @@ public partial class Game : MonoBehaviour
             yield return w3;
             string message = System.Text.Encoding.UTF8.GetString(w3.bytes);
             Hashtable topResponse2 = (Hashtable)((JSONParse.JSONParse(message)));
+            // A failed request or a reply that is not JSON ends the wait.
+            if (topResponse2 == null) { loading = false; yield break; }
             int response2 = int.Parse(topResponse2["codigo_error"] + String.Empty);
             if (response2 == 0) Application.LoadLevel("GameList");
             else Application.LoadLevel("StartLogin");
@@ -1760,7 +1764,8 @@ public partial class Game : MonoBehaviour
         yield return w3;
         string message = System.Text.Encoding.UTF8.GetString(w3.bytes);
         Hashtable topResponse2 = (Hashtable)((JSONParse.JSONParse(message)));
-        int response2 = int.Parse(topResponse2["codigo_error"] + String.Empty);
+        // A failed request or a reply that is not JSON counts as a failed send.
+        int response2 = topResponse2 == null ? -1 : int.Parse(topResponse2["codigo_error"] + String.Empty);
 
         if (response2 == 0)
         {
@@ -1779,6 +1784,8 @@ public partial class Game : MonoBehaviour
         string message = System.Text.Encoding.UTF8.GetString(w3.bytes);
         
         this.chatResponse = (Hashtable)((JSONParse.JSONParse(message)));
+        // A failed request or a reply that is not JSON ends the wait.
+        if (chatResponse == null) { sendingchat = false; yield break; }
         int response2 = int.Parse(chatResponse["codigo_error"] + String.Empty);
 
         

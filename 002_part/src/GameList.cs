@@ -443,6 +443,8 @@ public class GameList : DefaultGUI {
 		string message = System.Text.Encoding.UTF8.GetString(w3.bytes);
 		
 		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse == null) { loading = false; yield break; }
 		int response = int.Parse(topResponse["codigo_error"].ToString());
 
 		if (response == 0) {
@@ -462,6 +464,8 @@ public class GameList : DefaultGUI {
 		string message = System.Text.Encoding.UTF8.GetString(w3.bytes);
 		
 		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse == null) { loading = false; yield break; }
 		int response = int.Parse(topResponse["codigo_error"].ToString());
 
 		if (response == 0) {
@@ -626,6 +630,8 @@ public class GameList : DefaultGUI {
 	public virtual void loadGamesData(string message) {
         
 		this.topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON leaves the list and its code as they were.
+		if (topResponse == null) return;
 		this.response = int.Parse(topResponse["codigo_error"].ToString());
 		
 		// The last reply and its code are kept in PlayerPrefs; loadGames reads the code back on

@@ -92,6 +92,8 @@ public class LoginUser : MonoBehaviour {
 		yield return w;		
 		string message = Encoding.UTF8.GetString(w.bytes);
 		Hashtable topResponse = JSONParse.JSONParse(message) as Hashtable;
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse == null) { loading = false; yield break; }
 		response = int.Parse(topResponse["codigo_error"].ToString());
 		if (response == 0) {
 			WebSystem.UID = topResponse["uid"].ToString();

@@ -386,8 +386,8 @@ public class Ranking : DefaultGUI
 		topResponse2 = (Hashtable)JSONParse.JSONParse(message);	      
 
 		// Any non-zero error code, on this or the other requests, is treated as an invalid session
-		// and sends the player back to login.
-		response = int.Parse(topResponse2["codigo_error"] + "");
+		// and sends the player back to login; so is a failed request or a reply that is not JSON.
+		response = topResponse2 == null ? -1 : int.Parse(topResponse2["codigo_error"] + "");
 		if (response == 0)
 		{
 			scrollPosition = new Vector2(0, 0);		
@@ -421,6 +421,8 @@ public class Ranking : DefaultGUI
 		string message = System.Text.Encoding.UTF8.GetString(w3.bytes);
 
 		Hashtable topResponse2 = (Hashtable)JSONParse.JSONParse(message);	      
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse2 == null) { loading2 = false; yield break; }
 
 		int response = int.Parse(topResponse2["codigo_error"] + "");
 		if (response == 0)
@@ -443,6 +445,8 @@ public class Ranking : DefaultGUI
 		string message = System.Text.Encoding.UTF8.GetString(w3.bytes);
 
 		Hashtable topResponse2 = (Hashtable)JSONParse.JSONParse(message);	      
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse2 == null) { loading2 = false; yield break; }
 
 		int response = int.Parse(topResponse2["codigo_error"] + "");
 		if (response == 0)

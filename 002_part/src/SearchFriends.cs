@@ -244,6 +244,8 @@ public class SearchFriends : MonoBehaviour
 		yield return (object)w;
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
 		Hashtable topResponse2 = RuntimeServices.Coerce(JSONParse.JSONParse(message), typeof(Hashtable)) as Hashtable;
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse2 == null) { loading2 = false; yield break; }
 		int response2 = int.Parse(topResponse2[(object)"codigo_error"].ToString());
 		if (response2 == 0)
 		{
@@ -266,6 +268,8 @@ public class SearchFriends : MonoBehaviour
 		yield return (object)w;
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
 		Hashtable topResponse2 = RuntimeServices.Coerce(JSONParse.JSONParse(message), typeof(Hashtable)) as Hashtable;
+		// A failed request or a reply that is not JSON ends the wait.
+		if (topResponse2 == null) { loading2 = false; yield break; }
 		int response2 = int.Parse(topResponse2[(object)"codigo_error"].ToString());
 		if (response2 == 0)
 		{

@@ -221,6 +221,9 @@ public class StartLogin : UnityEngine.MonoBehaviour
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
 		
 		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		// A failed request or a reply that is not JSON ends the wait; loading stays set, so it is
+		// not sent again by itself.
+		if (topResponse == null) { loading2 = false; yield break; }
 		response = int.Parse(topResponse["codigo_error"].ToString());
 
 		if (response == 0)
@@ -249,6 +252,8 @@ public class StartLogin : UnityEngine.MonoBehaviour
 				yield return null;
 			}
 		}
+		else
+			loading2 = false;
 		loading = false;
 	}
 	

@@ -373,6 +373,7 @@ public class Styles : System.Object
 			PlayerPrefs.DeleteKey("UID");
 			PlayerPrefs.Save();
 			Application.LoadLevel("StartLogin");
+			GUILayout.EndHorizontal();
 		} else {
 			if (chat) {
 				GUIStyle bs_aux = null;
@@ -383,6 +384,7 @@ public class Styles : System.Object
 						PlayerPrefs.DeleteKey("UID");
 						PlayerPrefs.Save();
 						Application.LoadLevel("StartLogin");
+						GUILayout.EndHorizontal();
 						return;
 					}
 				} else {
@@ -392,6 +394,7 @@ public class Styles : System.Object
 					if (GUILayout.Button(LocaleManager.getLiteral("Chat"),bs_aux,GUILayout.MaxWidth(Screen.width*0.2f),GUILayout.ExpandHeight(true))) {
 						show_chat = !show_chat;
 						chats_no_leidos = 0;
+						GUILayout.EndHorizontal();
 						return;
 					}
 				}
@@ -406,6 +409,7 @@ public class Styles : System.Object
 				skipped = false;
 				if (GUILayout.Button(LocaleManager.getLiteral("Skip"),getGUIStyleButton(ImagePosition.ImageAbove, 0), GUILayout.MaxWidth(Screen.width*0.2f), GUILayout.ExpandHeight(true))) {
 					skipped = true;
+					GUILayout.EndHorizontal();
 					return;
 				}
 				GUILayout.Space(wpx*5);
@@ -413,6 +417,7 @@ public class Styles : System.Object
 			if (back && GUILayout.Button(LocaleManager.getLiteral("Back"),getGUIStyleButton(ImagePosition.ImageAbove, 0), GUILayout.MaxWidth(Screen.width*0.2f), GUILayout.ExpandHeight(true))) {
 				if (GUIExtras.keyboard != null) GUIExtras.keyboard.active = false;
 				Application.LoadLevel(backpage);
+				GUILayout.EndHorizontal();
 			} else {
 				GUILayout.EndHorizontal();
 				// title_height is updated only when the row closes normally. Callers read it

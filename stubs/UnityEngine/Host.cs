@@ -180,7 +180,7 @@ namespace UnityEngine
             if (m != null) Guard(() => m.Invoke(mb, null));
         }
 
-        /// <summary>One frame: Start for new components, the coroutines, Update, then OnGUI (windows last).</summary>
+        /// <summary>One frame: Start for new components, Update, the coroutines (after Update, as in Unity), then OnGUI (windows last).</summary>
         public static void Frame()
         {
             if (quit) return;
@@ -188,10 +188,10 @@ namespace UnityEngine
             MonoBehaviour[] comps = scene == null ? new MonoBehaviour[0] : scene.components.ToArray();
             foreach (MonoBehaviour mb in comps)
                 if (started.Add(mb)) Call(mb, "Start");
+            foreach (MonoBehaviour mb in comps) Call(mb, "Update");
             foreach (Coroutine c in coroutines.ToArray())
                 if (c.startFrame != frameCount) Step(c);
             coroutines.RemoveAll(c => c.done);
-            foreach (MonoBehaviour mb in comps) Call(mb, "Update");
             GUI.record = new List<Drawn>();
             foreach (MonoBehaviour mb in comps)
             {

@@ -97,16 +97,29 @@ namespace Tests
             User ann = Online.User("Ann");
             Online.User("Bob");
             Online.OpenList(ann);
+            // The server goes away when its address is a port nothing listens on.
+            string up = WebSystem.baseURL;
+            System.Net.Sockets.TcpListener gone = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            gone.Start();
+            string down = "http://" + gone.LocalEndpoint + "/";
+            gone.Stop();
+
+            // The row buttons of the world ranking and of a search.
+            Ranking.type = "world";
+            Host.Start("Ranking");
+            Assert.True(Online.Wait(() => !Host.Component<Ranking>().loading && Play.Shows("Bob")));
+            WebSystem.baseURL = down;
+            foreach (string button in new[] { "Add friend", "Challenge" })
+            {
+                Play.Click(button);
+                Assert.True(Online.Wait(() => !Host.Component<Ranking>().loading2), button);
+            }
+            WebSystem.baseURL = up;
             Host.Start("SearchFriends");
             Online.Type(0, "bo");
             Play.Click("Search");
             Assert.True(Online.Wait(() => Play.Shows("Bob")));
-
-            // The server goes away: a port nothing listens on.
-            System.Net.Sockets.TcpListener gone = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            gone.Start();
-            WebSystem.baseURL = "http://" + gone.LocalEndpoint + "/";
-            gone.Stop();
+            WebSystem.baseURL = down;
             SearchFriends search = Host.Component<SearchFriends>();
             foreach (string button in new[] { "Add friend", "Challenge" })
             {

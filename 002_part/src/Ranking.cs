@@ -383,11 +383,12 @@ public class Ranking : DefaultGUI
 		
 		message = System.Text.Encoding.UTF8.GetString(w3.bytes);
 
-		topResponse2 = (Hashtable)JSONParse.JSONParse(message);	      
+		// A failed request or a reply that is not JSON counts as error code -1.
+		topResponse2 = (Hashtable)JSONParse.JSONParse(message) ?? new Hashtable { { "codigo_error", -1 } };
 
 		// Any non-zero error code, on this or the other requests, is treated as an invalid session
-		// and sends the player back to login; so is a failed request or a reply that is not JSON.
-		response = topResponse2 == null ? -1 : int.Parse(topResponse2["codigo_error"] + "");
+		// and sends the player back to login.
+		response = int.Parse(topResponse2["codigo_error"] + "");
 		if (response == 0)
 		{
 			scrollPosition = new Vector2(0, 0);		

@@ -89,5 +89,15 @@ namespace Tests
         }
 
         public static bool Wait(Func<bool> condition) { return Host.RunUntil(condition, 10); }
+
+        /// <summary>A server address where nothing listens: the server gone.</summary>
+        public static string Gone()
+        {
+            System.Net.Sockets.TcpListener port = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            string url = "http://" + port.LocalEndpoint + "/";
+            port.Stop();
+            return url;
+        }
     }
 }

@@ -97,12 +97,7 @@ namespace Tests
             User ann = Online.User("Ann");
             Online.User("Bob");
             Online.OpenList(ann);
-            // The server goes away when its address is a port nothing listens on.
-            string up = WebSystem.baseURL;
-            System.Net.Sockets.TcpListener gone = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            gone.Start();
-            string down = "http://" + gone.LocalEndpoint + "/";
-            gone.Stop();
+            string up = WebSystem.baseURL, down = Online.Gone();
 
             // The row buttons of the world ranking and of a search.
             Ranking.type = "world";

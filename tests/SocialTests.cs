@@ -135,10 +135,7 @@ namespace Tests
             Assert.True(Online.Wait(() => login.response == 302 && !login.loading2));
 
             Online.Restart();
-            System.Net.Sockets.TcpListener gone = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            gone.Start();
-            WebSystem.baseURL = "http://" + gone.LocalEndpoint + "/";
-            gone.Stop();
+            WebSystem.baseURL = Online.Gone();
             Host.Start("StartLogin");
             login = Host.Component<StartLogin>();
             Play.Click("fb_text");

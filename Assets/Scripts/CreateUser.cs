@@ -76,7 +76,7 @@ public class CreateUser : MonoBehaviour {
    		GUILayout.Space(Styles.wpy*20);
    
    		// A press while a request is pending is ignored.
-   		if (GUILayout.Button(logi, Styles.getGUIStyleButton(ImagePosition.ImageAbove, 0), new GUILayoutOption[0]) && !loading) {
+   		if (GUILayout.Button(logi, Styles.getGUIStyleButton(ImagePosition.ImageAbove, 0)) && !loading) {
      			StartCoroutine(loadCreate(user, email));
    		}
    
@@ -113,7 +113,7 @@ public class CreateUser : MonoBehaviour {
      			Color color = GUI.color;
      			color.b = 0;
      			GUI.color = color;
-     			GUILayout.Label(desc, Styles.getGUIStyleLabel(), new GUILayoutOption[0]);
+     			GUILayout.Label(desc, Styles.getGUIStyleLabel());
      			errorStyle.alignment = TextAnchor.UpperLeft;
      			Color color2 = GUI.color;
      			color2.g = 1;
@@ -142,13 +142,13 @@ public class CreateUser : MonoBehaviour {
 		  
   yield return www;
   String valueString = System.Text.Encoding.UTF8.GetString(www.bytes);
-  Hashtable topResponse = (Hashtable) JSONParse.JSONParse((object) valueString);
+  Hashtable topResponse = (Hashtable) JSONParse.JSONParse(valueString);
   // A failed request or a reply that is not JSON ends the wait.
   if (topResponse == null) { loading = false; yield break; }
   response = int.Parse(topResponse["codigo_error"].ToString());
   if (response == 0) {
-   WebSystem.UID = (string) topResponse["uid"].ToString();
-   WebSystem.alias = (string) topResponse["alias"].ToString();   
+   WebSystem.UID = topResponse["uid"].ToString();
+   WebSystem.alias = topResponse["alias"].ToString();   
    WebSystem.id_usuario = int.Parse(topResponse["id_usuario"].ToString());
    // Persisting the identity lets later launches skip sign-up; is_facebook 0 marks an email
    // account.

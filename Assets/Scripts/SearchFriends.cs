@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 using Array = UnityScript.Lang.Array;
@@ -41,11 +40,11 @@ public class SearchFriends : MonoBehaviour
 
 	public Vector2 scrollPosition;
 
-	public float scrollStart = default(float);
+	public float scrollStart;
 
-	public bool scrolling = default(bool);
+	public bool scrolling;
 
-	public float scroll_speed = default(float);
+	public float scroll_speed;
 
 	public GUIStyle gamestyle;
 
@@ -60,7 +59,7 @@ public class SearchFriends : MonoBehaviour
 		response = -1;
 		gs = new GUIStyle();
 		gs.padding.top = (int)(Styles.wpy * 170f);
-		scrollPosition = new Vector2((float)0, (float)0);
+		scrollPosition = new Vector2(0, 0);
 		gamestyle = new GUIStyle();
 		gamestyle.normal.background = (Texture2D)Resources.Load("Textures/gamebg", typeof(Texture2D));
 		gamestyle.margin.bottom = (int)(1f * Styles.wpy);
@@ -69,9 +68,9 @@ public class SearchFriends : MonoBehaviour
 		gamestyle.padding.left = (int)(10f * Styles.wpy);
 		gamestyle.padding.right = (int)(10f * Styles.wpy);
 		label1style = new GUIStyle();
-		label1style.font = (Font)Resources.Load(RuntimeServices.op_Addition("Fonts/BRLNSR_", Styles.font_sizes[Styles.screen_size][1]));
+		label1style.font = (Font)Resources.Load("Fonts/BRLNSR_" + Styles.font_sizes[Styles.screen_size][1]);
 		label2style = new GUIStyle();
-		label2style.font = (Font)Resources.Load(RuntimeServices.op_Addition("Fonts/ARIAL_", Styles.font_sizes[Styles.screen_size][0]));
+		label2style.font = (Font)Resources.Load("Fonts/ARIAL_" + Styles.font_sizes[Styles.screen_size][0]);
 		label2style.wordWrap = true;
 	}
 
@@ -96,16 +95,15 @@ public class SearchFriends : MonoBehaviour
 				scrollStart = Input.mousePosition.y - scrollPosition.y;
 			}
 
-			float num = default(float);
 			if (scrolling)
 			{
 				if (Input.GetMouseButton(0))
 				{
-					num = scrollPosition.y;
+					float last_y = scrollPosition.y;
 					scrollPosition.y = Input.mousePosition.y - scrollStart;
 					// Speed in pixels per second; reused as the starting fling speed once the
 					// finger lifts.
-					scroll_speed = (scrollPosition.y - num) / Time.deltaTime;
+					scroll_speed = (scrollPosition.y - last_y) / Time.deltaTime;
 				}
 				else
 				{
@@ -134,14 +132,10 @@ public class SearchFriends : MonoBehaviour
 		Styles.loadSkin();
 		Styles.showTitle(LocaleManager.getLiteral("Search alias"), false, true, "FriendList");
 		GUILayout.Space(5 * Styles.wpx);
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		user = GUIExtras.InputText(user, false, 62, 1, LocaleManager.getLiteral("Alias or email"));
 		GUILayout.Space(5 * Styles.wpx);
-		if (GUILayout.Button(LocaleManager.getLiteral("Search"), Styles.getGUIStyleButton(), new GUILayoutOption[2]
-		{
-			GUILayout.ExpandHeight(true),
-			GUILayout.Width(170 * Styles.wpx)
-		}))
+		if (GUILayout.Button(LocaleManager.getLiteral("Search"), Styles.getGUIStyleButton(), GUILayout.ExpandHeight(true), GUILayout.Width(170 * Styles.wpx)))
 		{
 			StartCoroutine_Auto(searchFriends(user));
 		}
@@ -153,46 +147,33 @@ public class SearchFriends : MonoBehaviour
 			// Returning here also hides the list and the loading-screen overlay while searching.
 			return;
 		}
-		if (!RuntimeServices.EqualityOperator(lista, null))
+		if (lista != null)
 		{
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.BeginHorizontal((GUIStyle)"subtitle", new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
+			GUILayout.BeginHorizontal((GUIStyle)"subtitle");
 			Styles.showSubTitle(LocaleManager.getLiteral("Users found"));
 			GUILayout.EndHorizontal();
 			GUILayout.EndHorizontal();
 			GUILayout.Space(5 * Styles.wpx);
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			scrollPosition = GUILayout.BeginScrollView(scrollPosition, new GUILayoutOption[2]
-			{
-				GUILayout.ExpandWidth(true),
-				GUILayout.ExpandHeight(true)
-			});
-			int num = default(int);
-			for (num = 0; num < lista.Count; num++)
+			GUILayout.BeginHorizontal();
+			scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true));
+			for (int i = 0; i < lista.Count; i++)
 			{
 				// Each row is read as id, display name, a flag, ranking.
-				Array array = RuntimeServices.Coerce(lista[num], typeof(Array)) as Array;
-				GUILayout.BeginHorizontal(gamestyle, new GUILayoutOption[0]);
-				GUILayout.BeginVertical(new GUILayoutOption[1] { GUILayout.ExpandWidth(true) });
-				GUILayout.Label(array[1].ToString(), label1style, new GUILayoutOption[0]);
+				Array array = (Array)lista[i];
+				GUILayout.BeginHorizontal(gamestyle);
+				GUILayout.BeginVertical(GUILayout.ExpandWidth(true));
+				GUILayout.Label(array[1].ToString(), label1style);
 				GUILayout.Space(5 * Styles.wpx);
-				GUILayout.Label(LocaleManager.getLiteral("Ranking num", "num", array[3].ToString()), label2style, new GUILayoutOption[0]);
+				GUILayout.Label(LocaleManager.getLiteral("Ranking num", "num", array[3].ToString()), label2style);
 				GUILayout.EndVertical();
 				// Add friend is offered only when the flag in slot 2 is 0.
-				if (int.Parse(array[2].ToString()) == 0 && GUILayout.Button(LocaleManager.getLiteral("Add friend"), Styles.getGUIStyleButton(), new GUILayoutOption[2]
-				{
-					GUILayout.ExpandWidth(false),
-					GUILayout.ExpandHeight(true)
-				}))
+				if (int.Parse(array[2].ToString()) == 0 && GUILayout.Button(LocaleManager.getLiteral("Add friend"), Styles.getGUIStyleButton(), GUILayout.ExpandWidth(false), GUILayout.ExpandHeight(true)))
 				{
 					StartCoroutine_Auto(addFriend2(array[0].ToString()));
 				}
 				GUILayout.Space(5 * Styles.wpx);
-				if (GUILayout.Button(LocaleManager.getLiteral("Challenge"), Styles.getGUIStyleButton(), new GUILayoutOption[2]
-				{
-					GUILayout.ExpandWidth(false),
-					GUILayout.ExpandHeight(true)
-				}))
+				if (GUILayout.Button(LocaleManager.getLiteral("Challenge"), Styles.getGUIStyleButton(), GUILayout.ExpandWidth(false), GUILayout.ExpandHeight(true)))
 				{
 					StartCoroutine_Auto(crearPartida2(array[0].ToString()));
 				}
@@ -202,7 +183,7 @@ public class SearchFriends : MonoBehaviour
 			GUILayout.EndHorizontal();
 			if (Globals.isLite)
 			{
-				GUILayout.Space((float)mobileIntegration.getAdHeight());
+				GUILayout.Space(mobileIntegration.getAdHeight());
 			}
 		}
 		if (loading2)
@@ -218,18 +199,18 @@ public class SearchFriends : MonoBehaviour
 	public virtual IEnumerator searchFriends(string user)
 	{
 		loading = true;
-		WWW w = new WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(WebSystem.baseURL, "buscar_users.php"), "?uid="), WebSystem.UID), "&user="), WWW.EscapeURL(user)));
-		yield return (object)w;
+		WWW w = new WWW(WebSystem.baseURL + "buscar_users.php" + "?uid=" + WebSystem.UID + "&user=" + WWW.EscapeURL(user));
+		yield return w;
 		loading = false;
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
-		Hashtable topResponse = RuntimeServices.Coerce(JSONParse.JSONParse(message), typeof(Hashtable)) as Hashtable;
-		response = int.Parse(topResponse[(object)"codigo_error"].ToString());
+		Hashtable topResponse = (Hashtable)JSONParse.JSONParse(message);
+		response = int.Parse(topResponse["codigo_error"].ToString());
 		if (response == 0)
 		{
 			// Scroll resets so a new result set starts at the top.
-			scrollPosition = new Vector2((float)0, (float)0);
+			scrollPosition = new Vector2(0, 0);
 			// Given the server's list, the new Array takes its rows, so lista.Count counts the rows.
-			lista = new Array(new object[1] { topResponse[(object)"lista"] });
+			lista = new Array(topResponse["lista"]);
 		}
 	}
 
@@ -240,13 +221,13 @@ public class SearchFriends : MonoBehaviour
 	public virtual IEnumerator crearPartida2(string idrival)
 	{
 		loading2 = true;
-		WWW w = new WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(WebSystem.baseURL, "crear_partida.php"), "?uid="), WebSystem.UID), "&id_rival="), idrival));
-		yield return (object)w;
+		WWW w = new WWW(WebSystem.baseURL + "crear_partida.php" + "?uid=" + WebSystem.UID + "&id_rival=" + idrival);
+		yield return w;
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
-		Hashtable topResponse2 = RuntimeServices.Coerce(JSONParse.JSONParse(message), typeof(Hashtable)) as Hashtable;
+		Hashtable topResponse2 = (Hashtable)JSONParse.JSONParse(message);
 		// A failed request or a reply that is not JSON ends the wait.
 		if (topResponse2 == null) { loading2 = false; yield break; }
-		int response2 = int.Parse(topResponse2[(object)"codigo_error"].ToString());
+		int response2 = int.Parse(topResponse2["codigo_error"].ToString());
 		if (response2 == 0)
 		{
 			Application.LoadLevel("GameList");
@@ -264,13 +245,13 @@ public class SearchFriends : MonoBehaviour
 	public virtual IEnumerator addFriend2(string idfriend)
 	{
 		loading2 = true;
-		WWW w = new WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(WebSystem.baseURL, "add_amigo.php"), "?uid="), WebSystem.UID), "&idamigo="), idfriend));
-		yield return (object)w;
+		WWW w = new WWW(WebSystem.baseURL + "add_amigo.php" + "?uid=" + WebSystem.UID + "&idamigo=" + idfriend);
+		yield return w;
 		string message = System.Text.Encoding.UTF8.GetString(w.bytes);
-		Hashtable topResponse2 = RuntimeServices.Coerce(JSONParse.JSONParse(message), typeof(Hashtable)) as Hashtable;
+		Hashtable topResponse2 = (Hashtable)JSONParse.JSONParse(message);
 		// A failed request or a reply that is not JSON ends the wait.
 		if (topResponse2 == null) { loading2 = false; yield break; }
-		int response2 = int.Parse(topResponse2[(object)"codigo_error"].ToString());
+		int response2 = int.Parse(topResponse2["codigo_error"].ToString());
 		if (response2 == 0)
 		{
 			FriendList.action = "amigos";

@@ -35,14 +35,14 @@ public class SingleGameIntro : MonoBehaviour
 		Styles.showTitle(LocaleManager.getLiteral("Please identify yourself"), false, false, "");
 
 		// Column is fixed to screen height so the expanding label pushes Continue to the bottom.
-		GUILayout.BeginVertical(new GUILayoutOption[1]{GUILayout.Height(Screen.height)});
-		GUILayout.BeginHorizontal(new GUILayoutOption[1]{GUILayout.ExpandHeight(true)});
+		GUILayout.BeginVertical(GUILayout.Height(Screen.height));
+		GUILayout.BeginHorizontal(GUILayout.ExpandHeight(true));
 		
 		GUILayout.Label(LocaleManager.getLiteral("intro story"));	
 		
 		GUILayout.EndHorizontal();
 
-		if(GUILayout.Button(next,Styles.getGUIStyleButton(ImagePosition.ImageAbove,(int)(100*Styles.wpx)),new GUILayoutOption[1]{GUILayout.ExpandWidth(true)})){
+		if(GUILayout.Button(next,Styles.getGUIStyleButton(ImagePosition.ImageAbove,(int)(100*Styles.wpx)),GUILayout.ExpandWidth(true))){
 		    Application.LoadLevel("SingleGameIsland");
 		}
 		

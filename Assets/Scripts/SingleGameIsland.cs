@@ -264,9 +264,9 @@ public class SingleGameIsland : MonoBehaviour
 		var h = (int)(Screen.height - Styles.getTitleHeight() - 300*Styles.wpy);
 		GUILayout.Space(h);
 
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);		
+		GUILayout.BeginHorizontal();		
 		GUILayout.Space(Screen.width/2);
-		if(GUILayout.Button(next,Styles.getGUIStyleButton(ImagePosition.ImageAbove,(int)(100*Styles.wpx)),new GUILayoutOption[1]{GUILayout.ExpandWidth(true)})){
+		if(GUILayout.Button(next,Styles.getGUIStyleButton(ImagePosition.ImageAbove,(int)(100*Styles.wpx)),GUILayout.ExpandWidth(true))){
 			// After the final level currentLevel can be 20; it is capped at 19 before the game
 			// scene loads.
 			if(currentLevel >= level_coords.Length) currentLevel = level_coords.Length - 1;

@@ -12,10 +12,6 @@ namespace Boo.Lang.Runtime
 {
     public static class RuntimeServices
     {
-        public static string op_Addition(string a, object b) { return a + b; }
-        public static string op_Addition(string a, string b) { return a + b; }
-        public static bool EqualityOperator(object a, object b) { return Equals(a, b); }
-
         /// <summary>Turns a UnityScript Array into a typed array, as UnityScript did; other values are
         /// returned as they are when they already have the type.</summary>
         public static object Coerce(object value, Type toType)

@@ -198,6 +198,4 @@ public class CreateUser : MonoBehaviour {
   
   loading2 = false;
  }
-
- public virtual void Main() {}
 }

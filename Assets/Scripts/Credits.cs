@@ -180,6 +180,4 @@ public class Credits : MonoBehaviour {
   		gs.normal.textColor = Color.grey;
   		GUI.Label(r, LocaleManager.getLiteral(credits[t]), gs);
  	}  
- 	
- 	public virtual void Main() {}
 }

@@ -259,8 +259,4 @@ public class SearchFriends : MonoBehaviour
 		}
 		loading2 = false;
 	}
-
-	public virtual void Main()
-	{
-	}
 }

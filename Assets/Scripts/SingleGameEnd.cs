@@ -10,8 +10,4 @@ public class SingleGameEnd : MonoBehaviour
 	public virtual void Update()
 	{
 	}
-
-	public virtual void Main()
-	{
-	}
 }

@@ -51,8 +51,4 @@ public class SingleGameIntro : MonoBehaviour
 		
 		GUILayout.EndVertical();	
 	}
-
-	public virtual void Main()
-	{
-	}
 }

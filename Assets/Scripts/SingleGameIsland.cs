@@ -304,8 +304,4 @@ public class SingleGameIsland : MonoBehaviour
 			GUILayout.EndArea();
         }
 	}
-
-	public virtual void Main()
-	{
-	}
 }

@@ -144,13 +144,13 @@ namespace Tests
             Play.Fresh();
             GameLogicLocal g = Saved("2+2=45678=");
             GameLogic.FormulaResult[] r = g.fakePost("2+2=4".ToList(), Enumerable.Range(5, 5).ToList(), Enumerable.Repeat(7, 5).ToList(), 1, 10);
-            Assert.True(g.checkCorrectForumaResult(r));
+            Assert.True(g.checkCorrectFormulaResult(r));
             Assert.Equal(2, r.Length);
             Assert.Equal(4f, r[0].valor);
             Assert.True(g.lastpoints > 0);
             Assert.Equal(' ', g.ftablero[5][7]);
             r = g.fakePost("2+2=5".ToList(), Enumerable.Range(5, 5).ToList(), Enumerable.Repeat(7, 5).ToList(), 1, 10);
-            Assert.False(g.checkCorrectForumaResult(r));
+            Assert.False(g.checkCorrectFormulaResult(r));
             Assert.Equal(-1, g.lastpoints);
             // 4=4 with a lone 5 two cells further on is not one run.
             g.fakePost("4=45".ToList(), new List<int> { 5, 6, 7, 9 }, Enumerable.Repeat(7, 4).ToList(), 1, 10);

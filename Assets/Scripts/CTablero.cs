@@ -45,7 +45,7 @@ tablero[i]=new char[15];
     /// Records the slot and then each suffix that starts on an empty cell, so a placement may begin
     /// later in the run. Each entry is scored for its own cells.
     /// </summary>
-    void functionToMakeBadThings(CEspacioLibre entrada) {
+    void addEspacioUsable(CEspacioLibre entrada) {
         if(entrada.EspacioLibre_isUsable()) {
                        echo_log(entrada.EspacioLibre_toString());
              do {
@@ -80,9 +80,9 @@ tablero[i]=new char[15];
         int x,y;
         CEspacioLibre entrada= new CEspacioLibre();
         for(x=0;x<15;x++){
-            int apocaAuxX = 0;
+            int inicioEspacio = 0;
             int puntoInicio=-1;
-            int punotoFin=-1;
+            int puntoFin=-1;
             entrada.EspacioLibre_Init();
  
             for(y=0; y<15; y++)
@@ -94,7 +94,7 @@ tablero[i]=new char[15];
                         if(!cruzLibreIzq(x,y) )
                         {
                             entrada.EspacioLibre_Init();
-                            apocaAuxX=y+1;                                      
+                            inicioEspacio=y+1;                                      
                         }
                 }
                 else
@@ -103,27 +103,27 @@ tablero[i]=new char[15];
                     puntoInicio=y;
                 }
                 else
-                if(tablero[x][y]!=CEspacioLibre.EMPTY_SPACE && puntoInicio>=0 && punotoFin<0){
+                if(tablero[x][y]!=CEspacioLibre.EMPTY_SPACE && puntoInicio>=0 && puntoFin<0){
                     entrada.EspacioLibre_add(tablero[x][y]);
                 }
                 else
-                if(tablero[x][y]==CEspacioLibre.EMPTY_SPACE && puntoInicio>=0 && punotoFin<0) {
+                if(tablero[x][y]==CEspacioLibre.EMPTY_SPACE && puntoInicio>=0 && puntoFin<0) {
                     // An empty cell after the tiles only extends the run if nothing touches it
                     // above, below or to the right; otherwise the run closes.
                     if(!cruzLibreDer(x,y))
                         seth=true;
                     else
                         entrada.EspacioLibre_add(tablero[x][y]);
-                    punotoFin=y;
+                    puntoFin=y;
                 }
                 else
-                if(tablero[x][y]== CEspacioLibre.EMPTY_SPACE     && punotoFin>=0)
+                if(tablero[x][y]== CEspacioLibre.EMPTY_SPACE     && puntoFin>=0)
                 {
                     if(!cruzLibreDer(x,y))  seth=true;
                         else entrada.EspacioLibre_add( tablero[x][y]);
                 } 
                 else
-                if(tablero[x][y]!=CEspacioLibre.EMPTY_SPACE      && punotoFin>=0)
+                if(tablero[x][y]!=CEspacioLibre.EMPTY_SPACE      && puntoFin>=0)
                 {
                     // A second group of tiles after a gap closes the run; the scan then restarts
                     // at the first gap.
@@ -132,13 +132,13 @@ tablero[i]=new char[15];
 
                 if(seth)
                 {
-                    entrada.EspacioLibre_rellenar2(x , apocaAuxX  , x , y - 1, 0, 0);
-                       functionToMakeBadThings(entrada);
+                    entrada.EspacioLibre_rellenar2(x , inicioEspacio  , x , y - 1, 0, 0);
+                       addEspacioUsable(entrada);
                     // Rescans from the first gap after the tiles, so the next run can share that
                     // gap.
-                    y = punotoFin;
-                    apocaAuxX=punotoFin+1;
-                    punotoFin=-1;
+                    y = puntoFin;
+                    inicioEspacio=puntoFin+1;
+                    puntoFin=-1;
                     puntoInicio=-1;
                     entrada.EspacioLibre_Init();
                 }
@@ -146,8 +146,8 @@ tablero[i]=new char[15];
             // A run still open at the board edge is flushed here.
             if(entrada.EspacioLibre_length() > 0) 
             {
-            entrada.EspacioLibre_rellenar2(x , apocaAuxX  , x , y - 1,  0, 0);
-             functionToMakeBadThings(entrada);
+            entrada.EspacioLibre_rellenar2(x , inicioEspacio  , x , y - 1,  0, 0);
+             addEspacioUsable(entrada);
             }
         }
     }
@@ -158,49 +158,49 @@ tablero[i]=new char[15];
     public void procesarVertical()
     {
         bool seth = false;
-        int x, y, punotoFin, punotoInicio,x2;
+        int x, y, puntoFin, puntoInicio,inicioEspacio;
       CEspacioLibre entrada=new CEspacioLibre();
         for(x=0; x<15; x++)
         {
-            x2 = 0;
-            punotoInicio=-1;
-            punotoFin=-1;
+            inicioEspacio = 0;
+            puntoInicio=-1;
+            puntoFin=-1;
             entrada.EspacioLibre_Init();
 
             for(y=0; y<15; y++) {
                 seth = false;
 
-                if(tablero[y][x]==CEspacioLibre.EMPTY_SPACE && punotoInicio<0)
+                if(tablero[y][x]==CEspacioLibre.EMPTY_SPACE && puntoInicio<0)
                 {
                     entrada.EspacioLibre_add(tablero[y][x]);
-                    if(!cruzLibreArriva(y,x))
+                    if(!cruzLibreArriba(y,x))
                     {
                         entrada.EspacioLibre_Init();
-                        x2=y+1;
+                        inicioEspacio=y+1;
                     }
                 }
                 else
-                if( tablero[y][x]!=CEspacioLibre.EMPTY_SPACE && punotoInicio<0)
+                if( tablero[y][x]!=CEspacioLibre.EMPTY_SPACE && puntoInicio<0)
                 {
                     entrada.EspacioLibre_add( tablero[y][x]);
-                    punotoInicio=y;
+                    puntoInicio=y;
                 }
                 else
-                if( tablero[y][x]!=CEspacioLibre.EMPTY_SPACE && punotoInicio>=0 && punotoFin<0)
+                if( tablero[y][x]!=CEspacioLibre.EMPTY_SPACE && puntoInicio>=0 && puntoFin<0)
                 {
                     entrada.EspacioLibre_add( tablero[y][x]);
                 }
                 else
-                if( tablero[y][x]==CEspacioLibre.EMPTY_SPACE && punotoInicio>=0 && punotoFin<0)
+                if( tablero[y][x]==CEspacioLibre.EMPTY_SPACE && puntoInicio>=0 && puntoFin<0)
                 {
                     if(!cruzLibreAbajo(y,x))
                         seth = true;
                     else
                         entrada.EspacioLibre_add(tablero[y][x]);
-                        punotoFin=y;
+                        puntoFin=y;
                 }
                 else 
-                if(tablero[y][x]==CEspacioLibre.EMPTY_SPACE && punotoFin>=0)
+                if(tablero[y][x]==CEspacioLibre.EMPTY_SPACE && puntoFin>=0)
                 {
                     if(!cruzLibreAbajo(y,x))
                         seth = true;
@@ -208,26 +208,26 @@ tablero[i]=new char[15];
                         entrada.EspacioLibre_add(tablero[y][x]);
                 }
                 else
-                if(tablero[y][x]!=CEspacioLibre.EMPTY_SPACE && punotoFin>=0)
+                if(tablero[y][x]!=CEspacioLibre.EMPTY_SPACE && puntoFin>=0)
                 {
                     seth = true;
                 }
 
                 if(seth)
                 {
-                    entrada.EspacioLibre_rellenar2(x2, x, y - 1, x, 1, 0);
-                    functionToMakeBadThings(entrada);
-                    y = punotoFin;
-                    x2=punotoFin+1;
-                    punotoFin=-1;
-                    punotoInicio=-1;
+                    entrada.EspacioLibre_rellenar2(inicioEspacio, x, y - 1, x, 1, 0);
+                    addEspacioUsable(entrada);
+                    y = puntoFin;
+                    inicioEspacio=puntoFin+1;
+                    puntoFin=-1;
+                    puntoInicio=-1;
                     entrada.EspacioLibre_Init();
                 }
 
             }
             if(entrada.EspacioLibre_length() > 0) {
-                entrada.EspacioLibre_rellenar2(x2, x, y - 1, x, 1, 0);
-                functionToMakeBadThings(entrada);
+                entrada.EspacioLibre_rellenar2(inicioEspacio, x, y - 1, x, 1, 0);
+                addEspacioUsable(entrada);
             }
         }
     }
@@ -272,7 +272,7 @@ tablero[i]=new char[15];
         return salida;
     }
 
-    private bool cruzLibreArriva(int fil, int col)
+    private bool cruzLibreArriba(int fil, int col)
     {
         bool salida = true;
         if(col>0 && tablero[fil][col - 1]!= CEspacioLibre.EMPTY_SPACE)

@@ -1045,7 +1045,7 @@ public partial class Game : MonoBehaviour
 
         if (formulaResult != null)
         {
-            bool bcorrect = logica.checkCorrectForumaResult(formulaResult);
+            bool bcorrect = logica.checkCorrectFormulaResult(formulaResult);
             for (i = 0; i < (formulaResult).Length; i++)
             {
                 if (formulaResult[i].es_horiz)

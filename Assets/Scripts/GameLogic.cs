@@ -302,7 +302,7 @@ public abstract class GameLogic
 
         FormulaResult[] res = calcularFormulaFake(x, y, es_horiz);
         
-        if(checkCorrectForumaResult(res)) {
+        if(checkCorrectFormulaResult(res)) {
             int points = res[0].points;
             //first, check if the formulas are reprieved
             bool correct = true;
@@ -326,7 +326,7 @@ public abstract class GameLogic
                     y = primer[1];
                     FormulaResult[] newres = calcularFormulaFake(x, y, !es_horiz);
 
-                    if (!checkCorrectForumaResult(newres))
+                    if (!checkCorrectFormulaResult(newres))
                     {
                         correct = false;
                     }
@@ -353,7 +353,7 @@ public abstract class GameLogic
     /// A move is valid only when there are at least two sides, every side evaluates, and all sides
     /// equal the first, so "2=2=3" fails.
     /// </summary>
-    public bool checkCorrectForumaResult(FormulaResult[] res) {
+    public bool checkCorrectFormulaResult(FormulaResult[] res) {
         //formula_correct        
         if (res == null) return false;
         if (res.Length < 2) return false;

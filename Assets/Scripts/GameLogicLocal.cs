@@ -632,7 +632,7 @@ public class GameLogicLocal : GameLogic
 				                        // Each candidate is placed on a copy of the board and
 				                        // scored with the same formula check as a player move;
 				                        // only valid ones get points.
-				                        char[][] copyCharMatrix = cloneMatrixInvert(this.ftablero);
+				                        char[][] copyCharMatrix = cloneMatrix(this.ftablero);
 				                        CPunto t = new CPunto(this.ia.sols.lista_espacios[i].start);
 				                        bool vertical = this.ia.sols.lista_espacios[i].orientacion == 0;
 
@@ -755,10 +755,7 @@ public class GameLogicLocal : GameLogic
 				return res;
 		}
 	
-		/// <summary>
-		/// Despite the name this is a plain copy with the same orientation.
-		/// </summary>
-		public char[][] cloneMatrixInvert (char[][] input)
+		public char[][] cloneMatrix (char[][] input)
 		{
 				char[][] res = new char[15][];
 				for (int i = 0; i < 15; i++) {

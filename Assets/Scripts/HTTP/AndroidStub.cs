@@ -257,8 +257,8 @@ public class mobileIntegration {
 				id_banner = doc["id_banner"].ToString();
 				titulo = doc["titulo"].ToString();
 				descripcion = doc["descripcion"].ToString();
-				int getLanguage = PlayerPrefs.GetInt("CrossPromoShown" + id_banner,0);
-				if(getLanguage == 0){
+				int shown = PlayerPrefs.GetInt("CrossPromoShown" + id_banner,0);
+				if(shown == 0){
 					PlayerPrefs.SetInt("CrossPromoShown" + id_banner,1);
 					PlayerPrefs.Save();
 				}else{

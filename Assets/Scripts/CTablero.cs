@@ -9,12 +9,12 @@ public class CTablero
     public CTablero(char []  cadena)
     {
       int cadenaPos=0;
-        tablero=new char[15][];
+        tablero=new char[TAMANO_TABLERO][];
 
-        for(int i=0;i<15;i++)
+        for(int i=0;i<TAMANO_TABLERO;i++)
         {
-tablero[i]=new char[15];
-            for(int j=0;j<15;j++)
+tablero[i]=new char[TAMANO_TABLERO];
+            for(int j=0;j<TAMANO_TABLERO;j++)
             tablero[i][j]=cadena[cadenaPos++];
         }
         // An empty centre square means this is the first move, so a single slot is opened from the
@@ -79,13 +79,13 @@ tablero[i]=new char[15];
     {	
         int x,y;
         CEspacioLibre entrada= new CEspacioLibre();
-        for(x=0;x<15;x++){
+        for(x=0;x<TAMANO_TABLERO;x++){
             int inicioEspacio = 0;
             int puntoInicio=-1;
             int puntoFin=-1;
             entrada.EspacioLibre_Init();
  
-            for(y=0; y<15; y++)
+            for(y=0; y<TAMANO_TABLERO; y++)
             {
                 bool seth= false;
                 if( tablero[x][y]==CEspacioLibre.EMPTY_SPACE    && puntoInicio<0)
@@ -160,14 +160,14 @@ tablero[i]=new char[15];
         bool seth = false;
         int x, y, puntoFin, puntoInicio,inicioEspacio;
       CEspacioLibre entrada=new CEspacioLibre();
-        for(x=0; x<15; x++)
+        for(x=0; x<TAMANO_TABLERO; x++)
         {
             inicioEspacio = 0;
             puntoInicio=-1;
             puntoFin=-1;
             entrada.EspacioLibre_Init();
 
-            for(y=0; y<15; y++) {
+            for(y=0; y<TAMANO_TABLERO; y++) {
                 seth = false;
 
                 if(tablero[y][x]==CEspacioLibre.EMPTY_SPACE && puntoInicio<0)

@@ -64,18 +64,18 @@ public class GameLogicLocal : GameLogic
 						fo.num = (int)(fo.num / (2 - ((float)IALEVEL) / 10f));
 				}
 				
-				last_move = new char[15][];
-				for (int i = 0; i < 15; i++) {
-						last_move [i] = new char[15];
-						for (int j = 0; j < 15; j++) {
+				last_move = new char[TAMANO_TABLERO][];
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						last_move [i] = new char[TAMANO_TABLERO];
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								last_move [i] [j] = ' ';
 						}
 				}
 				
-				ah = new char[15][];
-				for (int i = 0; i < 15; i++) {
-						ah [i] = new char[15];
-						for (int j = 0; j < 15; j++) {
+				ah = new char[TAMANO_TABLERO][];
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						ah [i] = new char[TAMANO_TABLERO];
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								ah [i] [j] = ' ';
 						}
 				}
@@ -113,11 +113,11 @@ public class GameLogicLocal : GameLogic
 		/// </summary>
 		private void crear_partida ()
 		{
-				ftablero = new char[15][];
+				ftablero = new char[TAMANO_TABLERO][];
 				int i = 0;
-				for (; i < 15; i++) {
-						ftablero [i] = new char[15];
-						for (int j = 0; j < 15; j++) {
+				for (; i < TAMANO_TABLERO; i++) {
+						ftablero [i] = new char[TAMANO_TABLERO];
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								ftablero [i] [j] = ' ';
 						}
 				}
@@ -329,10 +329,10 @@ public class GameLogicLocal : GameLogic
 				}
 		
 				bool esPrimeraColocada = true;
-				ah = new char[15][];
-				for (i = 0; i < 15; i++) {
-						ah [i] = new char[15];
-						for (int j = 0; j < 15; j++) {
+				ah = new char[TAMANO_TABLERO][];
+				for (i = 0; i < TAMANO_TABLERO; i++) {
+						ah [i] = new char[TAMANO_TABLERO];
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								ah [i] [j] = ftablero [i] [j];
 								if (ah [i] [j] != ' ')
 										esPrimeraColocada = false;
@@ -397,7 +397,7 @@ public class GameLogicLocal : GameLogic
 						// the error becomes 512; later moves must touch an existing tile, or the
 						// result is 511.
 						if ((esCentral || esPrimeraColocada) && !esCentral) {
-								if (x == Mathf.Floor (7) && y == Mathf.Floor (7)) {
+								if (x == 7 && y == 7) {
 										esCentral = true;
 								} else {
 										err_toque = 512;
@@ -546,10 +546,10 @@ public class GameLogicLocal : GameLogic
 						}
 			
 						// last_move is rebuilt so it marks only this move's tiles with '1'.
-						last_move = new char[15][];
-						for (int ii = 0; ii < 15; ii++) {
-								last_move [ii] = new char[15];
-								for (int j = 0; j < 15; j++) {
+						last_move = new char[TAMANO_TABLERO][];
+						for (int ii = 0; ii < TAMANO_TABLERO; ii++) {
+								last_move [ii] = new char[TAMANO_TABLERO];
+								for (int j = 0; j < TAMANO_TABLERO; j++) {
 										last_move [ii] [j] = ' ';
 								}
 						}
@@ -637,7 +637,7 @@ public class GameLogicLocal : GameLogic
 				                        bool vertical = this.ia.sols.lista_espacios[i].orientacion == 0;
 
 				                        int z = 0;
-				                        while(this.ia.sols.lista_espacios[i].ristra[z]!= '\0'&&t.x < 15 && t.y< 15)
+				                        while(this.ia.sols.lista_espacios[i].ristra[z]!= '\0'&&t.x < TAMANO_TABLERO && t.y< TAMANO_TABLERO)
 				                        {
 				                                if(this.ia.sols.lista_espacios[i].ristra[z] !=' ')
 				                                        copyCharMatrix[t.x][t.y] = this.ia.sols.lista_espacios[i].ristra[z];
@@ -735,8 +735,8 @@ public class GameLogicLocal : GameLogic
 		public string charMatrixToString (char[][] input)
 		{
 				string res = string.Empty;
-				for (int i = 0; i < 15; i++) {
-						for (int j = 0; j < 15; j++) {
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								res += input [i] [j];
 						}
 				}
@@ -746,8 +746,8 @@ public class GameLogicLocal : GameLogic
 		public string printMatrixToString (char[][] input)
 		{
 				string res = string.Empty;
-				for (int i = 0; i < 15; i++) {
-						for (int j = 0; j < 15; j++) {
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								res += input [i] [j];
 						}
 						res += '\n';
@@ -757,10 +757,10 @@ public class GameLogicLocal : GameLogic
 	
 		public char[][] cloneMatrix (char[][] input)
 		{
-				char[][] res = new char[15][];
-				for (int i = 0; i < 15; i++) {
-						res [i] = new char[15];
-						for (int j = 0; j < 15; j++) {
+				char[][] res = new char[TAMANO_TABLERO][];
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						res [i] = new char[TAMANO_TABLERO];
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								res [i] [j] = input [i] [j];
 						}
 				}
@@ -795,13 +795,13 @@ public class GameLogicLocal : GameLogic
 				string s3 = string.Empty;
 				string s4 = string.Empty;
 				string s5 = string.Empty;// Ultimo movimiento
-				for (int i = 0; i < 15; i++) {
-						for (int j = 0; j < 15; j++) {
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								s1 += this.ftablero [i] [j] + ",";
 						}
 				}
-				for (int i = 0; i < 15; i++) {
-						for (int j = 0; j < 15; j++) {
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								s5 += this.last_move [i] [j] + ",";
 						}
 				}
@@ -917,8 +917,8 @@ public class GameLogicLocal : GameLogic
 				this.ultima_accion = (string)h ["ultima_accion"];
 				this.tablero_iniciado = (int)h ["tablero_iniciado"] == 1;
 		
-				this.ftablero = new char[15][];
-				this.last_move = new char[15][];
+				this.ftablero = new char[TAMANO_TABLERO][];
+				this.last_move = new char[TAMANO_TABLERO][];
 		
 				string[] tab = ((string)h ["tablero"]).Split (',');
 				string[] fi1 = ((string)h ["fichas1"]).Split (',');
@@ -932,18 +932,18 @@ public class GameLogicLocal : GameLogic
 				}
 		
 				int k = 0;
-				for (int i = 0; i < 15; i++) {
-						this.ftablero [i] = new char[15];
-						for (int j = 0; j < 15; j++) {
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						this.ftablero [i] = new char[TAMANO_TABLERO];
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								char c = tab [k++] [0];
 								this.ftablero [i] [j] = c;
 						}
 				}
 		
 				k = 0;
-				for (int i = 0; i < 15; i++) {
-						this.last_move [i] = new char[15];
-						for (int j = 0; j < 15; j++) {
+				for (int i = 0; i < TAMANO_TABLERO; i++) {
+						this.last_move [i] = new char[TAMANO_TABLERO];
+						for (int j = 0; j < TAMANO_TABLERO; j++) {
 								char c = lm [k++] [0];
 								this.last_move [i] [j] = c;
 						}

@@ -11,7 +11,7 @@ public class GameList : DefaultGUI {
 
 	public bool loading = true;
 	
-	public Hashtable  /* was: hash */ topResponse;
+	public Hashtable topResponse;
 	
 	private PartidaSimple[] part_esperando;
 	private PartidaSimple[] part_jugando_tu;

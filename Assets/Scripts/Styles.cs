@@ -95,7 +95,7 @@ public class Styles : System.Object
 
 		// The title bar starts 63/800 of the way down the background. A background 960 high gives
 		// a margin of 75.
-		h1.margin.top = (int)((bg_rect.height + 0) * 63f / 800f);	
+		h1.margin.top = (int)(bg_rect.height * 63f / 800f);	
 
 	    	h1.normal.background = (Texture2D)Resources.Load("Textures/h1", typeof(Texture2D));
 		return h1;
